@@ -1,0 +1,93 @@
+using System;
+using System.Collections.Generic;
+using System.Xml.Linq;
+using SELVANO.SELVANOSuite.ExpressionLanguage;
+using SELVANO.SELVANOSuite.SELVANOWebServices;
+using SELVANO.SELVANOSuite.WebServicesExtensions;
+namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.IntegrationTasks
+{
+	/// <summary>
+	/// Deletes objects listed by a source query or by an array of ids in "sourceobjects".
+	/// </summary>
+	public class webservicesdeleteobjecttask : IntegrationTaskBase
+	{
+
+		// ================================================================================== 
+		public webservicesdeleteobjecttask(XElement configuration, IContextManager context, Dictionary<string, object> commonParameters) : base(configuration, context, commonParameters)
+		{
+
+		} // constructor
+
+		// ==================================================================================
+		public override void processTask()
+		{
+
+			ResultSet sourceObjects1=null;
+			string sourceQuery=getOptionalPropertyAsString("sourcequery", "");
+			if (!string.IsNullOrEmpty(sourceQuery))
+			{
+				try
+				{
+					sourceObjects1=context.getWebServicesClient().queryObjects(getOptionalPropertyAsString("sourcequery", ""), getOptionalPropertyAsString("sourcecriteria", ""), "", "name", getOptionalPropertyAsString("sourceoptions", ""));
+				}
+				catch (Exception e)
+				{
+					throw new Exception("Error occurred when running source query",e);
+				}
+			} // if
+			else
+			{
+
+				// The property must be an object array whose elements are strings; other types
+				// fail their casts.
+				object[] objects=(object[])getOptionalPropertyAsObject("sourceobjects", null);
+				if (objects==null)
+				{
+					throw new System.Exception("Either \"sourcequery\" or \"sourceobjects\" must be defined");
+				} // if
+
+				sourceObjects1=new ResultSet();
+				List<ResultObject> sourceObjects2=new List<ResultObject>();
+				foreach (string objectId in objects)
+				{
+					ResultObject source=new ResultObject();
+					source.Id=objectId;
+					sourceObjects2.Add(source);
+				}
+				sourceObjects1.ChildElements=sourceObjects2.ToArray();
+			} // else if
+
+			// A query that returns no rows yields null ChildElements, and the task then ends
+			// without logging anything.
+			if (sourceObjects1.ChildElements==null)
+			{
+				return;
+			}
+
+			context.getLogger().writeLog("Found "+sourceObjects1.ChildElements.Length+" source objects to delete", LogLevel.DEBUG);
+
+			foreach (ResultObject sourceObject in sourceObjects1.ChildElements)
+			{
+				Dictionary<string, object> variables=new Dictionary<string, object>();
+				// These row variables are evaluated but never passed to the delete call.
+				variables=evaluateRowProperties(variables);
+
+				string deleteObjectOptions=getOptionalPropertyAsString("deleteobjectoptions", "");
+
+				try
+				{
+					context.getWebServicesClient().deleteObject(sourceObject.Id, deleteObjectOptions);
+				}
+				catch (Exception e)
+				{
+					throw new Exception("Error occurred when deleting object "+sourceObject.Id,e);
+				}
+
+			} // foreach
+
+			context.getLogger().writeLog("Objects deleted", LogLevel.DEBUG);
+
+		} // processTask
+
+	} // class
+} // namespace
