@@ -138,7 +138,7 @@ namespace SELVANO.SELVANOSuite.WebServicesExtensions
                 readFilesToCache();
                 return contents;
             }
-            else if (fileStoreMode == FileStoreMode.Disk && existsFileInOriginalSource(filePath))
+            else if (fileStoreMode == FileStoreMode.NoCache && existsFileInOriginalSource(filePath))
             {
                 return getFileFromOriginalSource(filePath);
             }
@@ -175,7 +175,7 @@ namespace SELVANO.SELVANOSuite.WebServicesExtensions
                 readFilesToCache();
                 return true;
             }
-            else if (fileStoreMode == FileStoreMode.Disk && existsFileInOriginalSource(filePath))
+            else if (fileStoreMode == FileStoreMode.NoCache && existsFileInOriginalSource(filePath))
             {
                 return true;
             }

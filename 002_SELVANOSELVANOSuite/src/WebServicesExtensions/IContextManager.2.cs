@@ -9,19 +9,14 @@ namespace SELVANO.SELVANOSuite.WebServicesExtensions {
     /// and application settings, and is disposable, so callers should dispose it once they are done
     /// with it.
     /// </summary>
-    public interface IContextManager : IDisposable {
+    public partial interface IContextManager : IDisposable {
         [SuppressMessage("Microsoft.Naming", "CA1720:IdentifiersShouldNotContainTypeNames")]
         String getExpressionLanguageVersion();
         [SuppressMessage("Microsoft.Naming", "CA1720:IdentifiersShouldNotContainTypeNames")]
         String getApplicationVersion();
         IWebServicesClient getWebServicesClient();
         IModellingClient getModellingClient();
-        IMetricsClient getMetricsClient();
-        IExpressionEngine getExpressionEngine();
-        ILogger getLogger();
-        IFileStore getFileStore();
         String getMandatoryNotEmptyApplicationSetting(String settingName);
-        String getMandatoryApplicationSetting(String settingName);
         /// <summary>
         /// defaultValue is null when omitted, so a missing setting can come back as null unless a
         /// default is passed.

@@ -73,7 +73,7 @@ namespace SELVANO.SELVANOSuite.WebServicesExtensions
     /// For full SELVANO Web Services API, see the Web Services API documentation.
     /// </para>
     /// </summary>
-    public interface IContextManager
+    public partial interface IContextManager
     {
         /// <summary>
         /// Initialize Web Services client.
@@ -88,10 +88,10 @@ namespace SELVANO.SELVANOSuite.WebServicesExtensions
         IMetricsClient getMetricsClient();
 
         /// <summary>
-        /// Retrieve <see cref="IModelingClient"/>.
+        /// Retrieve <see cref="IModellingClient"/>.
         /// </summary>
-        /// <returns><see cref="IModelingClient"/></returns>
-        IModelingClient getModelingClient();
+        /// <returns><see cref="IModellingClient"/></returns>
+        IModellingClient getModelingClient();
 
         /// <summary>
         /// Retrieve <see cref="ILogger"/>.

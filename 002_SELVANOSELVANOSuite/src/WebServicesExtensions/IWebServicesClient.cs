@@ -1,11 +1,12 @@
 using System;
+using SELVANO.SELVANOSuite.SELVANOWebServices;
 
 namespace SELVANO.SELVANOSuite.WebServicesExtensions
 {
     /// <summary>
     /// Dispose to release Web Serivices connection.
     /// </summary>
-    public interface IWebServicesClient : IDisposable
+    public partial interface IWebServicesClient : IDisposable
     {
         /// <summary>
         /// Get object attribute as string

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Configuration;
 using System.Linq;
 using System.ServiceModel;
 using SELVANO.SELVANOSuite.ExpressionLanguage;
@@ -36,6 +35,8 @@ namespace SELVANO.SELVANOSuite.WebServicesExtensions
         public const string UNSAFE_CONTEXT_SETTING_NAME = "unsafecontext";
 
         protected ContextService[] enabledContextServices;
+        protected WCFSecurityMode wcfSecurityMode;
+        protected SELVANOAuthenticationMode selvanoAuthenticationMode;
 
         /// <summary>
         /// Pairs of setting name and default value; the constructor adds a pair only when the
@@ -78,8 +79,6 @@ namespace SELVANO.SELVANOSuite.WebServicesExtensions
                 if (!contextSettings.ContainsKey(DEFAULT_PARAMETERS[i, 0])) contextSettings.Add(DEFAULT_PARAMETERS[i, 0], DEFAULT_PARAMETERS[i, 1]);
             }
             // Checks for settings that cannot be checked elsewhere without logically duplicating the switch with two copies
-            WCFSecurityMode wcfSecurityMode;
-            SELVANOAuthenticationMode selvanoAuthenticationMode;
             // The check runs before the switch so an unknown value fails with a message instead of
             // falling into the notconfigured default.
             if (!(new string[] { "none", "message", "transport", "transportwithmessagecredential", "notconfigured" }).Contains(getMandatoryApplicationSetting(WCF_SECURITY_MODE_SETTING_NAME).ToLower()))
@@ -131,12 +130,7 @@ namespace SELVANO.SELVANOSuite.WebServicesExtensions
 
             // Initialize context services
             if (enabledContextServices.Contains(ContextService.WebServices))
-                webServiceClient = new WebServicesClient(this, wcfSecurityMode, selvanoAuthenticationMode,
-                getMandatoryApplicationSetting(SELVANO_WEB_SERVICES_SESSION_ID_SETTING_NAME),
-                getMandatoryApplicationSetting(SELVANO_WEB_SERVICES_ADDRESS_SETTING_NAME),
-                getMandatoryApplicationSetting(USERNAME_SETTING_NAME),
-                getMandatoryApplicationSetting(PASSWORD_SETTING_NAME),
-                WEB_SERVICE_ENDPOINT_NAME);
+                initWebServicesClient();
             if (enabledContextServices.Contains(ContextService.ModelingClient))
                 modellingClient = new ModellingClient(this);
             if (enabledContextServices.Contains(ContextService.MetricsClient))
@@ -151,6 +145,33 @@ namespace SELVANO.SELVANOSuite.WebServicesExtensions
         #region CONTEXT METHODS
 
         // Services
+        public void initWebServicesClient()
+        {
+            webServiceClient = new WebServicesClient(this, wcfSecurityMode, selvanoAuthenticationMode,
+                getMandatoryApplicationSetting(SELVANO_WEB_SERVICES_SESSION_ID_SETTING_NAME),
+                getMandatoryApplicationSetting(SELVANO_WEB_SERVICES_ADDRESS_SETTING_NAME),
+                getMandatoryApplicationSetting(USERNAME_SETTING_NAME),
+                getMandatoryApplicationSetting(PASSWORD_SETTING_NAME),
+                WEB_SERVICE_ENDPOINT_NAME);
+        }
+
+        public IModellingClient getModelingClient()
+        {
+            return getModellingClient();
+        }
+
+        public object getService(ContextService service)
+        {
+            switch (service)
+            {
+                case ContextService.WebServices: return getWebServicesClient();
+                case ContextService.MetricsClient: return getMetricsClient();
+                case ContextService.ModelingClient: return getModellingClient();
+                case ContextService.Logger: return getLogger();
+                case ContextService.ExpressionEngine: return getExpressionEngine();
+                default: return getFileStore();
+            }
+        }
         public ILogger getLogger()
         {
             if (logger == null) throw new Exception("Logger service is not available for this context.");
@@ -188,6 +209,68 @@ namespace SELVANO.SELVANOSuite.WebServicesExtensions
         }
 
         // Settings
+        public string getParameterValueAsString(string parameterName, bool errorIfEmpty = false)
+        {
+            string value = getOptionalApplicationSetting(parameterName, "");
+            if (errorIfEmpty && string.IsNullOrEmpty(value)) throw new Exception("Parameter \"" + parameterName + "\" was not given.");
+            return value;
+        }
+
+        public Int64 getParameterValueAsInteger(string parameterName, bool errorIfEmpty = false)
+        {
+            string value = getParameterValueAsString(parameterName, errorIfEmpty);
+            return string.IsNullOrEmpty(value) ? 0 : Int64.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
+        }
+
+        public double? getParameterValueAsDouble(string parameterName, bool errorIfEmpty = false)
+        {
+            string value = getParameterValueAsString(parameterName, errorIfEmpty);
+            if (string.IsNullOrEmpty(value)) return null;
+            return double.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
+        }
+
+        public string getParameterValueAsMultiple(string parameterName, bool errorIfEmpty = false)
+        {
+            return getParameterValueAsString(parameterName, errorIfEmpty);
+        }
+
+        /// <summary>
+        /// Multiple selections are separated by '{}{}{}' in the raw value.
+        /// </summary>
+        public List<string> getParameterValueAsMultipleList(string parameterName, bool errorIfEmpty = false)
+        {
+            string value = getParameterValueAsString(parameterName, errorIfEmpty);
+            if (string.IsNullOrEmpty(value)) return new List<string>();
+            return value.Split(new string[] { "{}{}{}" }, StringSplitOptions.None).ToList();
+        }
+
+        public string getParameterValueAsQuotedMultipleString(string parameterName, bool errorIfEmpty = false)
+        {
+            return string.Join(",", getParameterValueAsMultipleList(parameterName, errorIfEmpty).Select(item => "\"" + item + "\""));
+        }
+
+        public IExpression getParameterValueAsExpression(string parameterName, bool errorIfEmpty = false)
+        {
+            return getExpressionEngine().convertToExpression(getParameterValueAsString(parameterName, errorIfEmpty));
+        }
+
+        public List<string> getParameterSetAsMultipleList(string elementName)
+        {
+            return getParameterValueAsMultipleList(elementName);
+        }
+
+        public int? getTriggerModelVersion()
+        {
+            string value = getOptionalApplicationSetting("triggermodelversion");
+            if (string.IsNullOrEmpty(value)) return null;
+            return int.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
+        }
+
+        public string getApplicationSetting(string settingName)
+        {
+            return getOptionalApplicationSetting(settingName);
+        }
+
         public string getMandatoryNotEmptyApplicationSetting(string settingName)
         {
             string result = getMandatoryApplicationSetting(settingName);

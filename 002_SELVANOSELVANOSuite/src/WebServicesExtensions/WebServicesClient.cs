@@ -76,13 +76,15 @@ namespace SELVANO.SELVANOSuite.WebServicesExtensions
             if (string.IsNullOrEmpty(webServiceAddress))
                 throw new Exception("Configured SELVANO Web Services address is empty");
             
-            // The endpoint name selects a configuration entry, and the address given here replaces
-            // the address configured for it.
-            webServiceClient = new ServiceClient(webServiceEndpointName, webServiceAddress);
+            // There is no endpoint configuration file: the binding is built here, with quotas large
+            // enough for big result sets, and the address is the configured one.
+            WSHttpBinding binding = new WSHttpBinding();
+            binding.MaxReceivedMessageSize = int.MaxValue;
+            binding.MaxBufferPoolSize = int.MaxValue;
+            binding.ReaderQuotas = System.Xml.XmlDictionaryReaderQuotas.Max;
+            webServiceClient = new ServiceClient(binding, new EndpointAddress(webServiceAddress));
             
-            // Each branch casts the binding to WSHttpBinding, so any other configured binding type
-            // throws InvalidCastException. A mode matching none of the four values keeps the
-            // binding's configured security.
+            // A mode matching none of the four values keeps the binding's default security.
             if (WSFSecurityMode == WCFSecurityMode.none)
                 ((WSHttpBinding)webServiceClient.Endpoint.Binding).Security.Mode = SecurityMode.None;
             else if (WSFSecurityMode == WCFSecurityMode.message)
@@ -92,10 +94,10 @@ namespace SELVANO.SELVANOSuite.WebServicesExtensions
             else if (WSFSecurityMode == WCFSecurityMode.transportwithmessagecredential)
                 ((WSHttpBinding)webServiceClient.Endpoint.Binding).Security.Mode = SecurityMode.TransportWithMessageCredential;
 
-            // Sign-in happens only in authenticate mode when no session id was given. A session id
+            // Sign-in happens only in password mode when no session id was given. A session id
             // already supplied is used as it is, and modes other than these two neither sign in
             // nor check the id.
-            if (SELVANOAuthenticationMode == SELVANOAuthenticationMode.authenticate && string.IsNullOrEmpty(webServiceSessionId))
+            if (SELVANOAuthenticationMode == SELVANOAuthenticationMode.password && string.IsNullOrEmpty(webServiceSessionId))
             {
                 try
                 {

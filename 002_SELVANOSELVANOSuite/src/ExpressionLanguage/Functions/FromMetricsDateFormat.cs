@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using SELVANO.SELVANOSuite.WebServicesExtensions;
-using SELVANO.SELVANOSuite.SELVANOWebServicesCaller;
 
 namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
 {

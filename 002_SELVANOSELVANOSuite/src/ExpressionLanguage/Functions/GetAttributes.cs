@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using SELVANO.SELVANOSuite.WebServicesExtensions;
-using SELVANO.SELVANOSuite.SELVANOWebServicesCaller;
 using SELVANO.SELVANOSuite.SELVANOWebServices;
 
 

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Collections;
 using SELVANO.SELVANOSuite.WebServicesExtensions;
 using SELVANO.SELVANOSuite.SELVANOWebServices;
-using ExpressionEngine;
 namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
 {
     /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ExpressionEngine;
 using System.Collections;
 using System.Globalization;
 using SELVANO.SELVANOSuite.WebServicesExtensions;
