@@ -34,17 +34,17 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench
                 logWriter.AutoFlush = true;
             }
             // logLevel must not be null or ToLower throws. Matching ignores case, and any other
-            // value, the empty string included, falls back to WARNING.
+            // value, the empty string included, falls back to Error.
             switch (logLevel.ToLower())
             {
                 case "verbose":
-                    this.logLevel = LogLevel.DEBUG;
+                    this.logLevel = LogLevel.Verbose;
                     break;
                 case "information":
-                    this.logLevel = LogLevel.INFORMATION;
+                    this.logLevel = LogLevel.Information;
                     break;
                 default:
-                    this.logLevel = LogLevel.WARNING;
+                    this.logLevel = LogLevel.Error;
                     break;
             }
         }
@@ -76,9 +76,9 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench
                 return;
 
             //Check if log line comes from task which has lower log level than this logger
-            if (this.logLevel == LogLevel.DEBUG ||
-                (this.logLevel == LogLevel.INFORMATION && logLevel != LogLevel.DEBUG) ||
-                (this.logLevel == LogLevel.WARNING && (logLevel != LogLevel.INFORMATION && logLevel != LogLevel.DEBUG)))
+            if (this.logLevel == LogLevel.Verbose ||
+                (this.logLevel == LogLevel.Information && logLevel != LogLevel.Verbose) ||
+                (this.logLevel == LogLevel.Error && (logLevel != LogLevel.Information && logLevel != LogLevel.Verbose)))
             {
                 //Write log line in log file
                 logWriter.WriteLine(DateTime.Now.ToString(LOG_DATE_FORMAT) + "\t" + logLevel + "\t" + logLine);

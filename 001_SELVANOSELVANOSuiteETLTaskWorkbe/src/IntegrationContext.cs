@@ -31,11 +31,10 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench
 		private static ContextService[] getEnabledContextServices()
 		{
 			List<ContextService> services=new List<ContextService>();
-			services.Add(ContextService.CUSTOM_FUNCTIONS);
-			services.Add(ContextService.WEBSERVICES_CLIENT);
-			services.Add(ContextService.METRICS_CLIENT);
-			services.Add(ContextService.PROCESS_CLIENT);
-			services.Add(ContextService.MODELLING_CLIENT);
+			services.Add(ContextService.ExpressionEngine);
+			services.Add(ContextService.WebServices);
+			services.Add(ContextService.MetricsClient);
+			services.Add(ContextService.ModelingClient);
 			return services.ToArray();
 		}
 

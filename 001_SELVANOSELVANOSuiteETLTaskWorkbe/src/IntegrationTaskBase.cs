@@ -63,7 +63,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench
                 properties.Add(headerProperty.Attribute("name").Value + "=\"" + value + "\"");
 
             }
-            this.context.getLogger().writeLog("Headerproperties(" + string.Join(", ", properties) + ")", LogLevel.DEBUG);
+            this.context.getLogger().writeLog("Headerproperties(" + string.Join(", ", properties) + ")", LogLevel.Verbose);
 
             foreach (XElement template in configuration.XPathSelectElements("integration:rowproperty", IntegrationConfiguration.namespaceManager))
             {
@@ -348,7 +348,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench
                 properties.Add(key + "=\"" + value + "\"");
             }
             // The log text says "Headerproperties" although these are row properties.
-            context.getLogger().writeLog("Headerproperties(" + string.Join(", ", properties) + ")", LogLevel.DEBUG);
+            context.getLogger().writeLog("Headerproperties(" + string.Join(", ", properties) + ")", LogLevel.Verbose);
             // The returned arguments include the header properties, the inputs and every row
             // property.
             return args;

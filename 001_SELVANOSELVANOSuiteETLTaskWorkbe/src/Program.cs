@@ -72,7 +72,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench
             #region Run the configured tasks
             // The logger only exists once the context is created, so earlier failures can go only
             // to the console.
-            integrationContextManager.getLogger().writeLog("Configuration file \"" + args[0] + "\" read, integration run starting", LogLevel.INFORMATION);
+            integrationContextManager.getLogger().writeLog("Configuration file \"" + args[0] + "\" read, integration run starting", LogLevel.Information);
 
             try
             {
@@ -98,7 +98,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench
 
                     object[] parameters = { task, integrationContextManager, integrationTasks.getCommonParameters() };
 
-                    integrationContextManager.getLogger().writeLog("Starting task " + taskName + " (task " + taskOrder + ")", LogLevel.INFORMATION);
+                    integrationContextManager.getLogger().writeLog("Starting task " + taskName + " (task " + taskOrder + ")", LogLevel.Information);
 
                     IntegrationTaskBase taskInstance;
                     try
@@ -116,7 +116,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench
                         throw new Exception("Error occurred when processing task \"" + taskName + "\" (task " + taskOrder + ")", ex);
                     }
 
-                    integrationContextManager.getLogger().writeLog("Task " + taskName + " completed", LogLevel.INFORMATION);
+                    integrationContextManager.getLogger().writeLog("Task " + taskName + " completed", LogLevel.Information);
 
                     taskOrder++;
                 }
@@ -136,15 +136,15 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench
                 }
                 // The context is disposed before exiting, because Environment.Exit skips the
                 // disposal at the end of Main.
-                integrationContextManager.getLogger().writeLog(errorMessage, LogLevel.ERROR);
-                integrationContextManager.getLogger().writeLog("Integration ending with errors", LogLevel.INFORMATION);
+                integrationContextManager.getLogger().writeLog(errorMessage + "\r\n" + stackTrace, LogLevel.Error);
+                integrationContextManager.getLogger().writeLog("Integration ending with errors", LogLevel.Information);
                 ((IDisposable)integrationContextManager).Dispose();
                 Environment.Exit(-1);
             }
             #endregion
 
             //Done without errors
-            integrationContextManager.getLogger().writeLog("Integration ended successfully",LogLevel.INFORMATION);
+            integrationContextManager.getLogger().writeLog("Integration ended successfully",LogLevel.Information);
             ((IDisposable)integrationContextManager).Dispose();
         }
     }

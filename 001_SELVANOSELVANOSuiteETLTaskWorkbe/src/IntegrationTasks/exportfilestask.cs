@@ -77,7 +77,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.IntegrationTasks
                 }
             }
 
-            context.getLogger().writeLog("Found " + sourceObjects.Count + " source objects", LogLevel.DEBUG);
+            context.getLogger().writeLog("Found " + sourceObjects.Count + " source objects", LogLevel.Verbose);
 
             for (int i = 0; i < sourceObjects.Count; i++)
             {
@@ -120,12 +120,12 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.IntegrationTasks
                 // would throw here.
                 if (data.Content == null || data.Content.Length == 0)
                 {
-                    context.getLogger().writeLog("Embedded attachment was not written to a file because it has no content, embedded attachment object id=" + objectId, LogLevel.INFORMATION);
+                    context.getLogger().writeLog("Embedded attachment was not written to a file because it has no content, embedded attachment object id=" + objectId, LogLevel.Information);
                 }
                 else
                 {
 
-                    context.getLogger().writeLog("Writing file: " + filePathWithName, LogLevel.DEBUG);
+                    context.getLogger().writeLog("Writing file: " + filePathWithName, LogLevel.Verbose);
                     try
                     {
                         File.WriteAllBytes(filePathWithName, data.Content);
@@ -134,7 +134,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.IntegrationTasks
                     {
                         throw new Exception("Writing following file failed: " + filePathWithName + ", embedded attachment object id=" + objectId, e);
                     }
-                    context.getLogger().writeLog("File written successfully", LogLevel.DEBUG);
+                    context.getLogger().writeLog("File written successfully", LogLevel.Verbose);
                 }
             }
         }

@@ -38,7 +38,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.IntegrationTasks
                 }
             }
 
-            context.getLogger().writeLog("Found " + sourceDataSet.rowsCount() + " rows of source values", LogLevel.DEBUG);
+            context.getLogger().writeLog("Found " + sourceDataSet.rowsCount() + " rows of source values", LogLevel.Verbose);
 
             string measureslistModelId = getMandatoryPropertyAsString("modelid");
             if (string.IsNullOrEmpty(measureslistModelId))
@@ -95,7 +95,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.IntegrationTasks
                 }
                 if (errormode == "2")
                 {
-                    context.getLogger().writeLog("Mass import failed in ImportMeasureValues task (errormode 2)", LogLevel.INFORMATION);
+                    context.getLogger().writeLog("Mass import failed in ImportMeasureValues task (errormode 2)", LogLevel.Information);
                 }
                 else
                 {
@@ -123,7 +123,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.IntegrationTasks
 
             // In mode 2 the summary still says "without errors" even though the mass import
             // failed.
-            context.getLogger().writeLog("Measure values imported (errormode " + errormode + ") " + (errors.Count>0 ? "with following errors: " + string.Join(", ",errors) : "without errors"), LogLevel.INFORMATION);
+            context.getLogger().writeLog("Measure values imported (errormode " + errormode + ") " + (errors.Count>0 ? "with following errors: " + string.Join(", ",errors) : "without errors"), LogLevel.Information);
         }
 
         private static string getImportLineDescription (string[] line, int rowNumber)

@@ -99,7 +99,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.IntegrationTasks
 				} // for
 			} // else if
 
-			context.getLogger().writeLog("Found "+sourceObjects.Count+" source objects", LogLevel.DEBUG);
+			context.getLogger().writeLog("Found "+sourceObjects.Count+" source objects", LogLevel.Verbose);
 
 			for (int i=0; i<sourceObjects.Count; i++)
 			{
@@ -137,7 +137,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.IntegrationTasks
 					// Update object
 
 					string objectId=((ResultObject)identifiedObjects.ChildElements[0]).Id;
-					context.getLogger().writeLog("Updating object "+objectId, LogLevel.DEBUG);
+					context.getLogger().writeLog("Updating object "+objectId, LogLevel.Verbose);
 
 					// The id is split on dots; the second part is the model and the third is the
 					// element. Example: "SC.12.34" gives model 12 and element 34.
@@ -172,7 +172,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.IntegrationTasks
 				else
 				{
 					// Create new object
-					context.getLogger().writeLog("Creating a new object", LogLevel.DEBUG);
+					context.getLogger().writeLog("Creating a new object", LogLevel.Verbose);
 
 					if (!attributes.ContainsKey("typename"))
 					{
@@ -224,7 +224,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.IntegrationTasks
 						throw new Exception("Error occurred when creating an object (SELVANO API)",e);
 					}
 
-					context.getLogger().writeLog("Created object "+newId, LogLevel.DEBUG);
+					context.getLogger().writeLog("Created object "+newId, LogLevel.Verbose);
 
 					// Set the attributes on creation
 					foreach (string propertyName in attributes.Keys)

@@ -66,7 +66,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.IntegrationTasks
                 return;
             }
             
-            context.getLogger().writeLog("Found " + toRemove.ChildElements.Length + " source objects to delete", LogLevel.DEBUG);
+            context.getLogger().writeLog("Found " + toRemove.ChildElements.Length + " source objects to delete", LogLevel.Verbose);
 
             foreach (ResultObject rObj in toRemove.ChildElements)
             {
@@ -119,7 +119,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.IntegrationTasks
                     throw new Exception("Error occurred when deleting object " + rObj.Id, e);
                 }
             }
-            context.getLogger().writeLog("Objects deleted", LogLevel.DEBUG);
+            context.getLogger().writeLog("Objects deleted", LogLevel.Verbose);
 
         }
     }

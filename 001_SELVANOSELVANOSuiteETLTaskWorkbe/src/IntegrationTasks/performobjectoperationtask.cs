@@ -43,7 +43,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.IntegrationTasks
 					{
 
 						context.getWebServicesClient().performObjectOperation((string)objectId, operation, options);
-						context.getLogger().writeLog("PerformObjectOperation executed", LogLevel.DEBUG);
+						context.getLogger().writeLog("PerformObjectOperation executed", LogLevel.Verbose);
 
 					}
 					else if (objectId.GetType().IsArray)
@@ -54,7 +54,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.IntegrationTasks
 						foreach (string id in (object[])objectId)
 						{
 							context.getWebServicesClient().performObjectOperation(id, operation, options);
-							context.getLogger().writeLog("PerformObjectOperation executed", LogLevel.DEBUG);
+							context.getLogger().writeLog("PerformObjectOperation executed", LogLevel.Verbose);
 						}
 					}
 					else
@@ -74,14 +74,14 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.IntegrationTasks
 				if (objectId is string)
 				{
 					context.getWebServicesClient().performObjectOperation((string)objectId, operation, options);
-					context.getLogger().writeLog("PerformObjectOperation executed", LogLevel.DEBUG);
+					context.getLogger().writeLog("PerformObjectOperation executed", LogLevel.Verbose);
 				}
 				else if (objectId.GetType().IsArray)
 				{
 					foreach (string id in (object[])objectId)
 					{
 						context.getWebServicesClient().performObjectOperation(id, operation, options);
-						context.getLogger().writeLog("PerformObjectOperation executed", LogLevel.DEBUG);
+						context.getLogger().writeLog("PerformObjectOperation executed", LogLevel.Verbose);
 					}
 				}
 				else
@@ -90,7 +90,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.IntegrationTasks
 				}
 			} // else if
 
-			context.getLogger().writeLog("PerformObjectOperation executed successfully", LogLevel.DEBUG);
+			context.getLogger().writeLog("PerformObjectOperation executed successfully", LogLevel.Verbose);
 
 		} // processTask
 

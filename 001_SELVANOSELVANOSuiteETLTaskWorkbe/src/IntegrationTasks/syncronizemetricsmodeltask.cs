@@ -25,7 +25,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.IntegrationTasks
 			// "models" is a comma-separated list; empty entries are skipped and whitespace is not
 			// trimmed.
 			string[] modelIds=getMandatoryPropertyAsString("models").Split(new string[] { ",", }, System.StringSplitOptions.RemoveEmptyEntries);
-			context.getLogger().writeLog("Found "+modelIds.Length+" models", LogLevel.INFO);
+			context.getLogger().writeLog("Found "+modelIds.Length+" models", LogLevel.Information);
 			foreach (string modelIdStr in modelIds)
 			{
 
@@ -34,7 +34,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.IntegrationTasks
 
 				if (getOptionalPropertyAsBoolean("applyinteritance", true))
 				{
-					context.getLogger().writeLog("Start processing inheritance for model id "+modelId, LogLevel.DEBUG);
+					context.getLogger().writeLog("Start processing inheritance for model id "+modelId, LogLevel.Verbose);
 
 					// The query still uses the raw id string, while the client calls use the
 					// parsed integer.
@@ -47,7 +47,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.IntegrationTasks
 							// Only the text after the last dot is kept as the scorecard number;
 							// "SC.12.5" gives 5.
 							id=id.Substring(id.LastIndexOf(".")+1);
-							context.getLogger().writeLog("Processing inheritance for scorecard id "+id, LogLevel.DEBUG);
+							context.getLogger().writeLog("Processing inheritance for scorecard id "+id, LogLevel.Verbose);
 							context.getMetricsClient().applyInheritanceProperties(modelId, int.Parse(id), "APPLY_TO_ATTACHEDSCORECARDS", 1);
 						}
 					}
@@ -55,13 +55,13 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.IntegrationTasks
 
 				if (getOptionalPropertyAsBoolean("refreshdrilldown", true))
 				{
-					context.getLogger().writeLog("Processing drilldown for model id "+modelId, LogLevel.DEBUG);
+					context.getLogger().writeLog("Processing drilldown for model id "+modelId, LogLevel.Verbose);
 					context.getMetricsClient().refreshDrillDown(modelId, 0);
 				}
 
 				if (getOptionalPropertyAsBoolean("recalculate", false))
 				{
-					context.getLogger().writeLog("Processing recalculate for model id "+modelId, LogLevel.DEBUG);
+					context.getLogger().writeLog("Processing recalculate for model id "+modelId, LogLevel.Verbose);
 					context.getMetricsClient().recalculate(modelId, 0, null);
 				}
 			}

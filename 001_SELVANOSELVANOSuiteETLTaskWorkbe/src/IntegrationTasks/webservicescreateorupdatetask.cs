@@ -134,7 +134,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.IntegrationTasks
 				} // for
 			} // else if
 
-			context.getLogger().writeLog("Found "+sourceObjects.Count+" source objects", LogLevel.DEBUG);
+			context.getLogger().writeLog("Found "+sourceObjects.Count+" source objects", LogLevel.Verbose);
 
 			for (int i=0; i<sourceObjects.Count; i++)
 			{
@@ -202,7 +202,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.IntegrationTasks
 
 					objectId=((ResultObject)identifiedObjects.ChildElements[0]).Id;
 
-					context.getLogger().writeLog("Updating object "+objectId, LogLevel.DEBUG);
+					context.getLogger().writeLog("Updating object "+objectId, LogLevel.Verbose);
 
 					foreach (string property in EXCLUDED_ATTRIBUTES_IN_UPDATE)
 					{
@@ -273,7 +273,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.IntegrationTasks
 						throw new System.Exception("Identifying query returned more than one object. Query: \""+getMandatoryPropertyAsString("identifierquery")+"\"");
 					} // if
 
-					context.getLogger().writeLog("Creating new object", LogLevel.DEBUG);
+					context.getLogger().writeLog("Creating new object", LogLevel.Verbose);
 
 					// On create, both groups are merged and sent in a single createObject call.
 					Dictionary<string, string> allAttributes=attributes.Union(setSeparatelyAttributes).ToDictionary(pair => pair.Key, pair => pair.Value);
@@ -328,7 +328,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.IntegrationTasks
 						throw new Exception("Error occurred when creating an object",e);
 					}
 
-					context.getLogger().writeLog("Created object "+objectId, LogLevel.DEBUG);
+					context.getLogger().writeLog("Created object "+objectId, LogLevel.Verbose);
 				} // else if
 
 				// Handle binaryattributes

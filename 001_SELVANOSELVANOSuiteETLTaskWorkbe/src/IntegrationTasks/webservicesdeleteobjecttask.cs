@@ -64,7 +64,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.IntegrationTasks
 				return;
 			}
 
-			context.getLogger().writeLog("Found "+sourceObjects1.ChildElements.Length+" source objects to delete", LogLevel.DEBUG);
+			context.getLogger().writeLog("Found "+sourceObjects1.ChildElements.Length+" source objects to delete", LogLevel.Verbose);
 
 			foreach (ResultObject sourceObject in sourceObjects1.ChildElements)
 			{
@@ -85,7 +85,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.IntegrationTasks
 
 			} // foreach
 
-			context.getLogger().writeLog("Objects deleted", LogLevel.DEBUG);
+			context.getLogger().writeLog("Objects deleted", LogLevel.Verbose);
 
 		} // processTask
 
