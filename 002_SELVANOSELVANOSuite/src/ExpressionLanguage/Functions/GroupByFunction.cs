@@ -112,8 +112,8 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
     public GroupByRowEqualityComparer(string comparisonAttributes)
     {
       // The names arrive comma-joined and are split back here, so a column name containing a comma
-      // would break apart.
-      this.comparisonAttributesArray = comparisonAttributes.Split(',');
+      // would break apart. No names (no group-by columns) make every row equal: all rows are one group.
+      this.comparisonAttributesArray = comparisonAttributes.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
     }
     public bool Equals(DataSetRow x, DataSetRow y)
     {

@@ -126,9 +126,8 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
             }
             catch (Exception e)
             {
-                // The fallback depends on the date format argument being present, not the default
-                // argument, so with a format given a failure returns "" or the given default.
-                if (parameters.Length > 1 && parameters[1] != null)
+                // A failure returns the default value when one is given.
+                if (parameters.Length > 2 && parameters[2] != null)
                 {
                     return defaultValue;
                 }

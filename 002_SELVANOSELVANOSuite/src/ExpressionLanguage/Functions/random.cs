@@ -21,8 +21,6 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
         /// <returns>Value returned by the function</returns>
         public override object evaluate()
         {
-            // The dataset parameter is read but never used for the result.
-            DataSet ds = (DataSet)parameters[0];
             // A new Random is seeded from the clock on every call, so calls made close together
             // can return the same value.
             Random random = new Random();

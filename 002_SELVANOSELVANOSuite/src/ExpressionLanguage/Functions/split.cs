@@ -22,7 +22,7 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
         throw new Exception("Column name is not allowed to be empty in Split");
 
       var splitExpression = (string)parameters[2];
-      if (string.IsNullOrEmpty(columnName))
+      if (string.IsNullOrEmpty(splitExpression))
         throw new Exception("Split expression is not allowed to be empty in Split");
 
       // The output keeps every input column in order and appends the new column last, so existing

@@ -90,9 +90,11 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
             {
                 dataset1.getRow(i).copyRow(res);
             }
-            for (int i = 0; i < dataset2.rowsCount(); i++)
+            // The second dataset's columns may be in another order, so its rows are reordered first.
+            DataSet dataset2Reordered = dataset2.reorderRows(dataset1);
+            for (int i = 0; i < dataset2Reordered.rowsCount(); i++)
             {
-                dataset2.getRow(i).copyRow(res);
+                dataset2Reordered.getRow(i).copyRow(res);
             }
 
             return res;
