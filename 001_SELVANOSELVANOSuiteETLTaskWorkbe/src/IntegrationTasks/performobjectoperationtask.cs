@@ -34,9 +34,9 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.IntegrationTasks
 
 				for (int i=0; i<dataSet.rowsCount(); i++)
 				{
-					object objectId=dataSet.getCell(i, objectIdColumnNumber);
-					string operation=(string)dataSet.getCell(i, operationColumnNumber);
-					string options=(string)dataSet.getCell(i, optionsColumnNumber);
+					object objectId=dataSet.getCell(objectIdColumnNumber, i);
+					string operation=(string)dataSet.getCell(operationColumnNumber, i);
+					string options=(string)dataSet.getCell(optionsColumnNumber, i);
 					// An id cell holds either one id string or an array of ids; every id in an
 					// array gets the same operation and options.
 					if (objectId is string)
