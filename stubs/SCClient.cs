@@ -82,7 +82,7 @@ namespace SCClient
 
         public int RefreshDrillDown(int targetObjectId)
         {
-            return record(targetObjectId > 0, "RefreshDrillDown " + targetObjectId);
+            return record(targetObjectId >= 0, "RefreshDrillDown " + targetObjectId);
         }
 
         public int ApplyInheritanceProperties(int scorecardId, string applyParameter, int applyWholeChain)

@@ -16,9 +16,8 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.IntegrationTasks
 	{
 
 		/// <summary>
-		/// Defined here but never used; creation removes the keys listed in
-		/// webservicescreateorupdatetask.EXCLUDED_ATTRIBUTES_IN_CREATE, which also drops the parent
-		/// ids.
+		/// Passed to createElement as arguments, so these are removed from the properties set after
+		/// creation.
 		/// </summary>
 		public static string[] EXCLUDED_ATTRIBUTES_IN_CREATE={ "typename", "name" };
 
@@ -187,7 +186,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.IntegrationTasks
 
 					string name=attributes["name"];
 
-					foreach (string property in webservicescreateorupdatetask.EXCLUDED_ATTRIBUTES_IN_CREATE)
+					foreach (string property in EXCLUDED_ATTRIBUTES_IN_CREATE)
 					{
 						if (attributes.ContainsKey(property))
 						{
