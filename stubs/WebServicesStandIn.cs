@@ -305,9 +305,10 @@ namespace WebServicesStandIn
             foreach (string[] row in rows)
             {
                 XElement measure = objectOfType(row[0], "measure");
-                XElement value = measure.Elements("value").FirstOrDefault(v => (string)v.Attribute("scorecard") == row[1] && (string)v.Attribute("series") == row[2] && (string)v.Attribute("period") == row[3]);
+                string period = (string)objectOfType(row[3], "period").Attribute("id");
+                XElement value = measure.Elements("value").FirstOrDefault(v => (string)v.Attribute("scorecard") == row[1] && (string)v.Attribute("series") == row[2] && (string)v.Attribute("period") == period);
                 if (value == null)
-                    measure.Add(value = new XElement("value", new XAttribute("scorecard", row[1]), new XAttribute("series", row[2]), new XAttribute("period", row[3])));
+                    measure.Add(value = new XElement("value", new XAttribute("scorecard", row[1]), new XAttribute("series", row[2]), new XAttribute("period", period)));
                 value.Value = row[4];
             }
             save();
@@ -424,31 +425,37 @@ namespace WebServicesStandIn
                 value = string.Join(",", related(obj, arguments.ContainsKey("relation") ? arguments["relation"] : "").Select(o => (string)o.Attribute("id")));
             else if (name.ToLowerInvariant() == "values")
             {
-                element.Add(measureValues(obj, arguments.ContainsKey("series") ? arguments["series"] : ""));
+                string series = arguments.ContainsKey("series") ? arguments["series"] : "";
+                XElement values = new XElement("series", new XAttribute("id", series), obj.Elements("value").Where(v => (string)v.Attribute("series") == series)
+                    .Select(v => new XElement("value", new XAttribute("periodid", (string)v.Attribute("period")), new XAttribute("value", v.Value), new XAttribute("scorecard", (string)v.Attribute("scorecard")))));
+                // Only a measure has values; another object answers an empty structure.
+                element.Add(new XElement(NS + "ChildElements", (string)obj.Attribute("typename") == "measure" ? structure(values) : null));
                 value = "";
             }
             else
+            {
                 value = attributeValue(obj, attribute.Trim(), user);
+                XElement stored = obj.Elements("attribute").FirstOrDefault(a => string.Equals((string)a.Attribute("name"), name, StringComparison.OrdinalIgnoreCase));
+                if (stored != null && stored.HasElements)
+                {
+                    element.Add(new XElement(NS + "ChildElements", stored.Elements().Select(structure)));
+                    value = "";
+                }
+            }
             element.Add(new XElement(NS + "Name", label), new XElement(NS + "Value", value));
             return element;
         }
 
         /// <summary>
-        /// The values of a measure in one series, as Elements named "value" with the attributes
-        /// period, scorecard and value.
+        /// A structured value: an XML element of the data file as an Element named like it, with its
+        /// XML attributes as Attributes and its child elements as ChildElements.
         /// </summary>
-        private XElement measureValues(XElement measure, string series)
+        private XElement structure(XElement source)
         {
-            XElement result = new XElement(NS + "ChildElements");
-            foreach (XElement value in measure.Elements("value").Where(v => (string)v.Attribute("series") == series))
-            {
-                XElement attributes = new XElement(NS + "Attributes");
-                foreach (string field in new[] { "period", "scorecard" })
-                    attributes.Add(new XElement(NS + "ValueElement", new XElement(NS + "Name", field), new XElement(NS + "Value", (string)value.Attribute(field))));
-                attributes.Add(new XElement(NS + "ValueElement", new XElement(NS + "Name", "value"), new XElement(NS + "Value", value.Value)));
-                result.Add(new XElement(NS + "GenericElement", new XAttribute(I + "type", "Element"), new XElement(NS + "ChildElements"), attributes, new XElement(NS + "Name", "value")));
-            }
-            return result;
+            return new XElement(NS + "GenericElement", new XAttribute(I + "type", "Element"),
+                new XElement(NS + "ChildElements", source.Elements().Select(structure)),
+                new XElement(NS + "Attributes", source.Attributes().Select(a => new XElement(NS + "ValueElement", new XElement(NS + "Name", a.Name.LocalName), new XElement(NS + "Value", a.Value)))),
+                new XElement(NS + "Name", source.Name.LocalName));
         }
 
         /// <summary>
@@ -497,10 +504,13 @@ namespace WebServicesStandIn
                 if (char.IsWhiteSpace(c)) { i++; continue; }
                 if (c == '"')
                 {
-                    int end = criteria.IndexOf('"', i + 1);
-                    if (end < 0) throw new StandInFault("Unterminated string in criteria \"" + criteria + "\"");
-                    tokens.Add(criteria.Substring(i, end - i + 1));
-                    i = end + 1;
+                    // A string token keeps its opening quote; \" and \\ are escapes inside it.
+                    StringBuilder text = new StringBuilder("\"");
+                    for (i++; i < criteria.Length && criteria[i] != '"'; i++)
+                        text.Append(criteria[i] == '\\' && i + 1 < criteria.Length ? criteria[++i] : criteria[i]);
+                    if (i >= criteria.Length) throw new StandInFault("Unterminated string in criteria \"" + criteria + "\"");
+                    tokens.Add(text.ToString());
+                    i++;
                 }
                 else if ("(),".IndexOf(c) >= 0) { tokens.Add(c.ToString()); i++; }
                 else if ("=<>!".IndexOf(c) >= 0)
@@ -592,7 +602,7 @@ namespace WebServicesStandIn
             string token = peek();
             if (token == null) throw new StandInFault("Criteria ended too early");
             position++;
-            if (token.StartsWith("\"")) return token.Substring(1, token.Length - 2);
+            if (token.StartsWith("\"")) return token.Substring(1);
             if (string.Equals(token, "lower", StringComparison.OrdinalIgnoreCase) && accept("("))
             {
                 string inner = operand();

@@ -18,10 +18,7 @@ internal class StandIn : IDisposable
     public StandIn()
     {
         File.Copy(Path.GetFullPath(Path.Combine(Workbench.Built("stubs", ""), "../../../example/webservicesdata.xml")), DataFile);
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        Port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
+        Port = new StandInPort().Port;
         var start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true };
         start.ArgumentList.Add(Workbench.Built("stubs", "Stubs.dll"));
         start.ArgumentList.Add(Port.ToString());
@@ -41,5 +38,19 @@ internal class StandIn : IDisposable
     {
         process.Kill();
         process.WaitForExit();
+    }
+}
+
+/// <summary>A port of 127.0.0.1 that is free now.</summary>
+internal class StandInPort
+{
+    public readonly int Port;
+
+    public StandInPort()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        Port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
     }
 }

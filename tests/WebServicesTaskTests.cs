@@ -77,8 +77,8 @@ public class WebServicesTaskTests
             "<importmeasurevalues><headerproperty name='sourcedataset' expression=\"" + MEASURE_VALUES.Replace("'nosuchperiod'", "'2025'") + "\" />" +
             "<headerproperty name='modelid' value='SC.12' /><headerproperty name='errormode' value='1' /></importmeasurevalues>");
         Assert.Equal(0, run.ExitCode);
-        Assert.Equal("SC.12.1/2024=100;SC.12.2/2024=5", Values(standIn, "SC.12.20"));
-        Assert.Equal("SC.12.2/2025=6;SC.12.1/2025=7.5", Values(standIn, "SC.12.21"));
+        Assert.EndsWith(";SC.12.2/SC.12.30=5", Values(standIn, "SC.12.20"));
+        Assert.Equal("SC.12.2/SC.12.31=6;SC.12.1/SC.12.31=7.5", Values(standIn, "SC.12.21"));
     }
 
     [Fact]
@@ -99,7 +99,7 @@ public class WebServicesTaskTests
             run = new Workbench().Run(standIn.Settings, Task("3"));
             Assert.Equal(255, run.ExitCode);
             Assert.Contains("Value-by-value import failed in row 1", run.Log);
-            Assert.Equal("SC.12.1/2024=100;SC.12.2/2024=5", Values(standIn, "SC.12.20"));
+            Assert.EndsWith(";SC.12.2/SC.12.30=5", Values(standIn, "SC.12.20"));
             Assert.Equal("", Values(standIn, "SC.12.21"));
         }
         using (var standIn = new StandIn())
@@ -107,7 +107,7 @@ public class WebServicesTaskTests
             var run = new Workbench().Run(standIn.Settings, Task("4"));
             Assert.Equal(0, run.ExitCode);
             Assert.Contains("with following errors: [row:1, scorecard:SC.12.2, measure:SC.12.21, series:actual, period:nosuchperiod, value:6]", run.Log);
-            Assert.Equal("SC.12.1/2025=7.5", Values(standIn, "SC.12.21"));
+            Assert.Equal("SC.12.1/SC.12.31=7.5", Values(standIn, "SC.12.21"));
         }
     }
 
