@@ -270,12 +270,12 @@ namespace SELVANO.SELVANOSuite.ImpactAnalysis {
                             if (!pathLeftAttributes[path].ContainsKey(instanceId)) pathLeftAttributes[path].Add(instanceId, new Dictionary<string, string>());
                             // Dictionary.Add throws if the same chained attribute is configured
                             // twice for this element.
-                            pathLeftAttributes[path][instanceId].Add(attribute, String.Join(getSeparator(logicalLevel), attributeValue.ToArray()));
+                            pathLeftAttributes[path][instanceId].Add(removeNonValidNameCharacters(attribute), String.Join(getSeparator(logicalLevel), attributeValue.ToArray()));
                         } else if (configuration.connections[path].Length - 1 == physicalLevel) {
                             if (!pathRightAttributes[path].ContainsKey(instanceId)) pathRightAttributes[path].Add(instanceId, new Dictionary<string, string>());
-                            pathRightAttributes[path][instanceId].Add(attribute, String.Join(getSeparator(logicalLevel), attributeValue.ToArray()));
+                            pathRightAttributes[path][instanceId].Add(removeNonValidNameCharacters(attribute), String.Join(getSeparator(logicalLevel), attributeValue.ToArray()));
                         } else {
-                            string attributeName = "level" + logicalLevel + "_" + attribute;
+                            string attributeName = "level" + logicalLevel + "_" + removeNonValidNameCharacters(attribute);
                             if (!currentAttributes.ContainsKey(attributeName)) currentAttributes.Add(attributeName, new List<string>());
                             currentAttributes[attributeName].AddRange(attributeValue);
                         }
@@ -533,6 +533,8 @@ namespace SELVANO.SELVANOSuite.ImpactAnalysis {
                 List<ResultDataTableCell> leftCells = new List<ResultDataTableCell>();
                 foreach (string attribute in configuration.connections[0][0].attributes) {
                     var attributeValue = attribute;
+                    // Values are stored under the attribute name without ( ) " =.
+                    var attributeKey = removeNonValidNameCharacters(attribute);
                     var tableCell = new ResultDataTableCell();
                     leftCells.Add(tableCell);
                     string prefix = "";
@@ -545,14 +547,14 @@ namespace SELVANO.SELVANOSuite.ImpactAnalysis {
                     }
                     // "iconurl" is shown as an image. Its raw and sort values stay as the unmapped
                     // URL.
-                    if (combinedLeftAttributes.ContainsKey(leftKey) && combinedLeftAttributes[leftKey].ContainsKey(attributeValue) && attributeValue == "iconurl") {
-                        tableCell.rawValue = combinedLeftAttributes[leftKey][attributeValue];
-                        tableCell.formattedValue = prefix + "<img src=\"" + WebUtility.HtmlEncode(combinedLeftAttributes[leftKey][attributeValue]) + "\"></img>" + suffix;
-                        tableCell.sortValue = combinedLeftAttributes[leftKey][attributeValue];
-                    } else if (combinedLeftAttributes.ContainsKey(leftKey) && combinedLeftAttributes[leftKey].ContainsKey(attributeValue)) {
-                        tableCell.rawValue = mapValue(combinedLeftAttributes[leftKey][attributeValue]) + suffix;
-                        tableCell.formattedValue = prefix + WebUtility.HtmlEncode(formatValue(mapValue(combinedLeftAttributes[leftKey][attributeValue]), getColumnDatatype(column), getColumnFormatting(column))) + suffix;
-                        tableCell.sortValue = mapValue(combinedLeftAttributes[leftKey][attributeValue]);
+                    if (combinedLeftAttributes.ContainsKey(leftKey) && combinedLeftAttributes[leftKey].ContainsKey(attributeKey) && attributeValue == "iconurl") {
+                        tableCell.rawValue = combinedLeftAttributes[leftKey][attributeKey];
+                        tableCell.formattedValue = prefix + "<img src=\"" + WebUtility.HtmlEncode(combinedLeftAttributes[leftKey][attributeKey]) + "\"></img>" + suffix;
+                        tableCell.sortValue = combinedLeftAttributes[leftKey][attributeKey];
+                    } else if (combinedLeftAttributes.ContainsKey(leftKey) && combinedLeftAttributes[leftKey].ContainsKey(attributeKey)) {
+                        tableCell.rawValue = mapValue(combinedLeftAttributes[leftKey][attributeKey]) + suffix;
+                        tableCell.formattedValue = prefix + WebUtility.HtmlEncode(formatValue(mapValue(combinedLeftAttributes[leftKey][attributeKey]), getColumnDatatype(column), getColumnFormatting(column))) + suffix;
+                        tableCell.sortValue = mapValue(combinedLeftAttributes[leftKey][attributeKey]);
                         
                     } else {
                         tableCell.rawValue = "";
@@ -604,6 +606,7 @@ namespace SELVANO.SELVANOSuite.ImpactAnalysis {
                     if(configuration.connections[0].Length == 1) endAttributes = new string[0];
                     foreach (string attribute in endAttributes) {
                         var attributeValue = attribute;
+                        var attributeKey = removeNonValidNameCharacters(attribute);
                         var tableCell = new ResultDataTableCell();
                         cells.Add(tableCell);
                         string prefix = "";
@@ -612,14 +615,14 @@ namespace SELVANO.SELVANOSuite.ImpactAnalysis {
                             prefix = "<a onclick=\"javascript:openPortalUrl('" + encodeScriptArgument(rightKey) + "', 'Details', '');\" style=\"cursor:pointer;\">";
                             suffix = "</a>";
                         }
-                        if (combinedRightAttributes.ContainsKey(rightKey) && combinedRightAttributes[rightKey].ContainsKey(attributeValue) && attributeValue == "iconurl") {
-                            tableCell.rawValue = combinedRightAttributes[rightKey][attributeValue];
-                            tableCell.formattedValue = prefix + "<img src=\"" + WebUtility.HtmlEncode(combinedRightAttributes[rightKey][attributeValue]) + "\"></img>" + suffix;
-                            tableCell.sortValue = combinedRightAttributes[rightKey][attributeValue];
-                        } else if (combinedRightAttributes.ContainsKey(rightKey) && combinedRightAttributes[rightKey].ContainsKey(attributeValue)) {
-                            tableCell.rawValue = prefix + WebUtility.HtmlEncode(formatValue(mapValue(combinedRightAttributes[rightKey][attributeValue]), getColumnDatatype(column), getColumnFormatting(column))) + suffix;
-                            tableCell.formattedValue = prefix + WebUtility.HtmlEncode(formatValue(mapValue(combinedRightAttributes[rightKey][attributeValue]), getColumnDatatype(column), getColumnFormatting(column))) + suffix;
-                            tableCell.sortValue = mapValue(combinedRightAttributes[rightKey][attributeValue]);
+                        if (combinedRightAttributes.ContainsKey(rightKey) && combinedRightAttributes[rightKey].ContainsKey(attributeKey) && attributeValue == "iconurl") {
+                            tableCell.rawValue = combinedRightAttributes[rightKey][attributeKey];
+                            tableCell.formattedValue = prefix + "<img src=\"" + WebUtility.HtmlEncode(combinedRightAttributes[rightKey][attributeKey]) + "\"></img>" + suffix;
+                            tableCell.sortValue = combinedRightAttributes[rightKey][attributeKey];
+                        } else if (combinedRightAttributes.ContainsKey(rightKey) && combinedRightAttributes[rightKey].ContainsKey(attributeKey)) {
+                            tableCell.rawValue = prefix + WebUtility.HtmlEncode(formatValue(mapValue(combinedRightAttributes[rightKey][attributeKey]), getColumnDatatype(column), getColumnFormatting(column))) + suffix;
+                            tableCell.formattedValue = prefix + WebUtility.HtmlEncode(formatValue(mapValue(combinedRightAttributes[rightKey][attributeKey]), getColumnDatatype(column), getColumnFormatting(column))) + suffix;
+                            tableCell.sortValue = mapValue(combinedRightAttributes[rightKey][attributeKey]);
                         } else {
                             tableCell.rawValue = "";
                             tableCell.formattedValue = "";
@@ -816,8 +819,8 @@ namespace SELVANO.SELVANOSuite.ImpactAnalysis {
         private string formatValue(string value, string columnFormat, string formatting) {
             if (value == null || value == "") return "";
             if (columnFormat == "datetime") {
-                //API gives date in format 2016-11-27T17:16:29.411Z
-                return DateTime.ParseExact(value, "yyyy-MM-ddTHH:mm:ss.fffzzz", CultureInfo.InvariantCulture).ToString(formatting);
+                //API gives date in format 2016-11-27T17:16:29.411Z (K also reads an offset such as +02:00)
+                return DateTime.ParseExact(value, "yyyy-MM-ddTHH:mm:ss.fffK", CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal).ToString(formatting);
             } else if(columnFormat == "date"){
                 // Only the "yyyy-MM-dd" part of a timestamp is used for dates.
                 value = value.Substring(0, 10);
@@ -874,7 +877,7 @@ namespace SELVANO.SELVANOSuite.ImpactAnalysis {
         /// ".
         /// </summary>
         private string getSeparator(int columnNumber) {
-            if (columnNumber < 0 || configuration.separator.Length <= columnNumber) return DEFAULT_SEPARATOR;
+            if (columnNumber < 0 || configuration.separator == null || configuration.separator.Length <= columnNumber) return DEFAULT_SEPARATOR;
             return configuration.separator[columnNumber];
         }
 
@@ -888,10 +891,11 @@ namespace SELVANO.SELVANOSuite.ImpactAnalysis {
         }
 
         /// <summary>
-        /// The second entry of a column's format is the format string passed to ToString.
+        /// The second entry of a column's format is the format string passed to ToString; without
+        /// one the value's general format is used.
         /// </summary>
         private string getColumnFormatting(int columnNumber) {
-            if (columnNumber < 0 || configuration.columnFormats == null || configuration.columnFormats.Length <= columnNumber || configuration.columnFormats[columnNumber] == null || configuration.columnFormats[columnNumber].Length < 2) return CultureInfo.CurrentCulture.DateTimeFormat.ToString();
+            if (columnNumber < 0 || configuration.columnFormats == null || configuration.columnFormats.Length <= columnNumber || configuration.columnFormats[columnNumber] == null || configuration.columnFormats[columnNumber].Length < 2) return "";
             return configuration.columnFormats[columnNumber][1];
         }
 

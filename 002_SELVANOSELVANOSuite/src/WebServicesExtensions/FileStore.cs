@@ -203,12 +203,18 @@ namespace SELVANO.SELVANOSuite.WebServicesExtensions
         {
             foreach (String suffix in fileSuffixes)
             {
-                // The path already starts with a backslash, so this builds a double separator such
-                // as "X:\T\\a.html"; File.Exists accepts it.
-                if (File.Exists(rootPath + "\\" + filePath + suffix)) return true;
+                if (File.Exists(diskPath(filePath) + suffix)) return true;
             }
             return false;
         }
+        /// <summary>
+        /// The file on disk for a normalized path such as "\a\b.html", with the system's separator.
+        /// </summary>
+        private String diskPath(String filePath)
+        {
+            return Path.Combine(rootPath, filePath.TrimStart('\\').Replace('\\', Path.DirectorySeparatorChar));
+        }
+
         private Byte[] getFileFromCache(String filePath)
         {
             foreach (String suffix in fileSuffixes)
@@ -223,7 +229,7 @@ namespace SELVANO.SELVANOSuite.WebServicesExtensions
             String fullPath;
             foreach (String suffix in fileSuffixes)
             {
-                fullPath = rootPath + "\\" + filePath + suffix;
+                fullPath = diskPath(filePath) + suffix;
                 try
                 {
                     if (File.Exists(fullPath))
@@ -240,7 +246,7 @@ namespace SELVANO.SELVANOSuite.WebServicesExtensions
                     throw new Exception("Tried to read file \"" + fullPath + "\" and an error was encountered.", ex);
                 }
             }
-            throw new Exception("File \"" + rootPath + "\\" + filePath + "\" with any of suffixes " + String.Join(", ", fileSuffixes.ToArray())
+            throw new Exception("File \"" + diskPath(filePath) + "\" with any of suffixes " + String.Join(", ", fileSuffixes.ToArray())
                 + " was not found from the original source (e.g. disk)");
         }
         /// <summary>
@@ -286,8 +292,8 @@ namespace SELVANO.SELVANOSuite.WebServicesExtensions
                     }
                     // Cache keys are the path relative to the root with a leading backslash, e.g.
                     // root "X:\T" and file "X:\T\a\b.html" give "\a\b.html"; this matches the form
-                    // lookups are normalized to.
-                    String relativePath = fullPath.Substring(filesRootPath.Length + 1);
+                    // lookups are normalized to, whatever the separator of the system.
+                    String relativePath = fullPath.Substring(filesRootPath.Length + 1).Replace(Path.DirectorySeparatorChar, '\\');
                     // Add throws on a duplicate key. Each file gets one key, so duplicates do not
                     // arise within a single pass.
                     filesCache.Add("\\" + relativePath, file);
