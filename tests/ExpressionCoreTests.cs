@@ -13,6 +13,15 @@ public class ExpressionCoreTests
         return context.getExpressionEngine();
     }
 
+    /// <summary>The messages of the whole exception chain that the call throws.</summary>
+    internal static string Failure(Func<object> call)
+    {
+        Exception failure = Assert.ThrowsAny<Exception>(call);
+        string messages = "";
+        for (; failure != null; failure = failure.InnerException) messages += failure.Message + "\n";
+        return messages;
+    }
+
     internal static object Eval(string expression, Dictionary<string, object> arguments = null)
     {
         return Engine().evaluateExpressionAsObject(expression, arguments);

@@ -167,10 +167,7 @@ public class FunctionTests
 
     private string Failure(string expression, IExpressionEngine other = null)
     {
-        Exception failure = Assert.ThrowsAny<Exception>(() => (other ?? engine).evaluateExpressionAsObject(expression, vars));
-        string messages = "";
-        for (; failure != null; failure = failure.InnerException) messages += failure.Message + "\n";
-        return messages;
+        return ExpressionCoreTests.Failure(() => (other ?? engine).evaluateExpressionAsObject(expression, vars));
     }
 
     [Fact]

@@ -131,25 +131,17 @@ public class OutsideFunctionTests : IDisposable
         Assert.Equal("text/plain", E("HttpFileMediaType([server] + '/hello.txt')", vars));
     }
 
-    private static string Failure(Func<object> call)
-    {
-        Exception failure = Assert.ThrowsAny<Exception>(call);
-        string messages = "";
-        for (; failure != null; failure = failure.InnerException) messages += failure.Message + "\n";
-        return messages;
-    }
-
     [Fact]
     public void OutsideFailures()
     {
         Assert.Equal("", E("GetAttribute('', 'name')"));
-        Assert.Contains("Object id is empty in LatestValuePeriod function", Failure(() => E("LatestValuePeriod('', 'actual')")));
-        Assert.Contains("Object \"PG.9\" was not found", Failure(() => E("GetAttribute('PG.9', 'name')")));
-        Assert.Contains("Measure SC.12.3 is not valid in MetricsMeasureValues function", Failure(() => E("MetricsMeasureValues(StringToArray('SC.12.3', ','), StringToArray('actual', ','), StringToArray('v', ','), 'value')")));
+        Assert.Contains("Object id is empty in LatestValuePeriod function", ExpressionCoreTests.Failure(() => E("LatestValuePeriod('', 'actual')")));
+        Assert.Contains("Object \"PG.9\" was not found", ExpressionCoreTests.Failure(() => E("GetAttribute('PG.9', 'name')")));
+        Assert.Contains("Measure SC.12.3 is not valid in MetricsMeasureValues function", ExpressionCoreTests.Failure(() => E("MetricsMeasureValues(StringToArray('SC.12.3', ','), StringToArray('actual', ','), StringToArray('v', ','), 'value')")));
         var vars = new Dictionary<string, object> { { "connection", "Driver=SQLite3;Database=" + Database() } };
-        Assert.Contains("no such table: nosuchtable", Failure(() => E("OdbcReadData([connection], 'select * from nosuchtable')", vars)));
+        Assert.Contains("no such table: nosuchtable", ExpressionCoreTests.Failure(() => E("OdbcReadData([connection], 'select * from nosuchtable')", vars)));
         string unreachable = "http://127.0.0.1:" + new StandInPort().Port + "/file.txt";
         Assert.Null(E("HttpFileData('" + unreachable + "')"));
-        Assert.Contains("Tried to read file", Failure(() => E("LoadFileFromDisk('/nonexistent/file.txt')")));
+        Assert.Contains("Tried to read file", ExpressionCoreTests.Failure(() => E("LoadFileFromDisk('/nonexistent/file.txt')")));
     }
 }

@@ -200,54 +200,22 @@ namespace NCalc
                 throw new InvalidOperationException("Operator " + type + " cannot be applied to " + typeName(left) + " and " + typeName(right));
             switch (rank)
             {
-                case 1:
-                    {
-                        int a = Convert.ToInt32(left), b = Convert.ToInt32(right);
-                        switch (type)
-                        {
-                            case BinaryExpressionType.Plus: return a + b;
-                            case BinaryExpressionType.Minus: return a - b;
-                            case BinaryExpressionType.Times: return a * b;
-                            case BinaryExpressionType.Div: return a / b;
-                            default: return a % b;
-                        }
-                    }
-                case 2:
-                    {
-                        long a = Convert.ToInt64(left), b = Convert.ToInt64(right);
-                        switch (type)
-                        {
-                            case BinaryExpressionType.Plus: return a + b;
-                            case BinaryExpressionType.Minus: return a - b;
-                            case BinaryExpressionType.Times: return a * b;
-                            case BinaryExpressionType.Div: return a / b;
-                            default: return a % b;
-                        }
-                    }
-                case 3:
-                    {
-                        double a = toDouble(left), b = toDouble(right);
-                        switch (type)
-                        {
-                            case BinaryExpressionType.Plus: return a + b;
-                            case BinaryExpressionType.Minus: return a - b;
-                            case BinaryExpressionType.Times: return a * b;
-                            case BinaryExpressionType.Div: return a / b;
-                            default: return a % b;
-                        }
-                    }
-                default:
-                    {
-                        decimal a = Convert.ToDecimal(left), b = Convert.ToDecimal(right);
-                        switch (type)
-                        {
-                            case BinaryExpressionType.Plus: return a + b;
-                            case BinaryExpressionType.Minus: return a - b;
-                            case BinaryExpressionType.Times: return a * b;
-                            case BinaryExpressionType.Div: return a / b;
-                            default: return a % b;
-                        }
-                    }
+                case 1: return arithmetic(type, Convert.ToInt32(left), Convert.ToInt32(right));
+                case 2: return arithmetic(type, Convert.ToInt64(left), Convert.ToInt64(right));
+                case 3: return arithmetic(type, toDouble(left), toDouble(right));
+                default: return arithmetic(type, Convert.ToDecimal(left), Convert.ToDecimal(right));
+            }
+        }
+
+        private static T arithmetic<T>(BinaryExpressionType type, T a, T b) where T : System.Numerics.INumber<T>
+        {
+            switch (type)
+            {
+                case BinaryExpressionType.Plus: return a + b;
+                case BinaryExpressionType.Minus: return a - b;
+                case BinaryExpressionType.Times: return a * b;
+                case BinaryExpressionType.Div: return a / b;
+                default: return a % b;
             }
         }
 
