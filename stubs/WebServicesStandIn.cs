@@ -95,7 +95,7 @@ namespace WebServicesStandIn
                 reply = this.envelope(NS.NamespaceName + "IService/" + name + "Response", messageId, response);
                 context.Response.StatusCode = 200;
             }
-            catch (StandInFault fault)
+            catch (Exception fault)
             {
                 reply = this.envelope("http://www.w3.org/2005/08/addressing/soap/fault", messageId,
                     new XElement(S + "Fault",
@@ -150,7 +150,7 @@ namespace WebServicesStandIn
                 case "QueryObjects":
                     return queryObjects(user, text(operation, "query"), text(operation, "criteria"), text(operation, "sortBy"), text(operation, "attributes"));
                 case "GetAttributeAsString":
-                    return attributeValue(find(text(operation, "objectId")), text(operation, "attribute"), user);
+                    return attributeValue(find(text(operation, "objectId")), text(operation, "attribute"));
                 case "SetAttribute":
                     foreach (string id in idList(text(operation, "objectIds")))
                         setAttribute(find(id), text(operation, "attribute"), text(operation, "value"));
@@ -221,7 +221,7 @@ namespace WebServicesStandIn
         /// An attribute of an object: a field (id, typename, name, parent) or an attribute element.
         /// A name such as name(locale="en") reads the attribute before the parenthesis.
         /// </summary>
-        private string attributeValue(XElement obj, string attribute, XElement user = null)
+        private string attributeValue(XElement obj, string attribute)
         {
             string name = attribute.Split('(')[0].Trim().ToLowerInvariant();
             if (FIELDS.Contains(name))
@@ -386,7 +386,7 @@ namespace WebServicesStandIn
             {
                 XElement values = new XElement(NS + "ChildElements");
                 foreach (string attribute in attributeList)
-                    values.Add(valueElement(obj, attribute, user));
+                    values.Add(valueElement(obj, attribute));
                 children.Add(new XElement(NS + "GenericElement", new XAttribute(I + "type", "ResultObject"), values, new XElement(NS + "Id", (string)obj.Attribute("id"))));
             }
             return new XElement("ResultSet", children, new XElement(NS + "FirstIndex", 0), new XElement(NS + "MaxCount", current.Count),
@@ -404,7 +404,7 @@ namespace WebServicesStandIn
         /// One queried attribute: a(as="alias"), related(relation="R", as="alias"),
         /// values(series="S") or a plain attribute name.
         /// </summary>
-        private XElement valueElement(XElement obj, string attribute, XElement user)
+        private XElement valueElement(XElement obj, string attribute)
         {
             Dictionary<string, string> arguments = new Dictionary<string, string>();
             string name = attribute.Trim();
@@ -434,7 +434,7 @@ namespace WebServicesStandIn
             }
             else
             {
-                value = attributeValue(obj, attribute.Trim(), user);
+                value = attributeValue(obj, attribute.Trim());
                 XElement stored = obj.Elements("attribute").FirstOrDefault(a => string.Equals((string)a.Attribute("name"), name, StringComparison.OrdinalIgnoreCase));
                 if (stored != null && stored.HasElements)
                 {

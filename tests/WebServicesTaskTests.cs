@@ -135,6 +135,13 @@ public class WebServicesTaskTests
         Assert.Contains("Error in Web Services' Authenticate method.", run.Log);
         Assert.Contains("Authentication failed for user \"admin\"", run.Log);
 
+        string passedSession = "qprwebserviceaddress=\"http://127.0.0.1:" + standIn.Port + "/\" qprauthenticationmode=\"passedsession\" webservicesessionid=";
+        string validate = "<performobjectoperation><headerproperty name='objectid' value='PG.1' /><headerproperty name='operation' value='validate' /></performobjectoperation>";
+        Assert.Equal(0, new Workbench().Run(passedSession + "\"example-session\"", validate).ExitCode);
+        run = new Workbench().Run(passedSession + "\"wrong\"", validate);
+        Assert.Equal(255, run.ExitCode);
+        Assert.Contains("Session \"wrong\" is not valid", run.Log);
+
         run = new Workbench().Run(standIn.Settings, "<performobjectoperation><headerproperty name='objectid' value='PG.1' /><headerproperty name='operation' value='explode' /></performobjectoperation>");
         Assert.Equal(255, run.ExitCode);
         Assert.Contains("Operation \"explode\" is not known", run.Log);
