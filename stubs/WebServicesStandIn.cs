@@ -215,6 +215,14 @@ namespace WebServicesStandIn
             return found;
         }
 
+        /// <summary>
+        /// The attribute or binary element of an object with the given name, in any case.
+        /// </summary>
+        private static XElement child(XElement obj, string element, string name)
+        {
+            return obj.Elements(element).FirstOrDefault(e => string.Equals((string)e.Attribute("name"), name, StringComparison.OrdinalIgnoreCase));
+        }
+
         private static readonly string[] FIELDS = { "id", "typename", "name", "parent" };
 
         /// <summary>
@@ -226,7 +234,7 @@ namespace WebServicesStandIn
             string name = attribute.Split('(')[0].Trim().ToLowerInvariant();
             if (FIELDS.Contains(name))
                 return (string)obj.Attribute(name) ?? "";
-            XElement element = obj.Elements("attribute").FirstOrDefault(a => string.Equals((string)a.Attribute("name"), name, StringComparison.OrdinalIgnoreCase));
+            XElement element = child(obj, "attribute", name);
             return element == null ? "" : element.Value;
         }
 
@@ -239,7 +247,7 @@ namespace WebServicesStandIn
                 obj.SetAttributeValue(name, value ?? "");
                 return;
             }
-            XElement element = obj.Elements("attribute").FirstOrDefault(a => string.Equals((string)a.Attribute("name"), name, StringComparison.OrdinalIgnoreCase));
+            XElement element = child(obj, "attribute", name);
             if (element == null) obj.Add(element = new XElement("attribute", new XAttribute("name", name)));
             element.Value = value ?? "";
         }
@@ -274,16 +282,15 @@ namespace WebServicesStandIn
 
         private XElement binaryData(XElement obj, string attribute)
         {
-            XElement binary = obj.Elements("binary").FirstOrDefault(b => string.Equals((string)b.Attribute("name"), attribute, StringComparison.OrdinalIgnoreCase));
-            XElement result = new XElement("BinaryData");
-            if (binary == null) return result;
+            XElement binary = child(obj, "binary", attribute);
+            if (binary == null) return new XElement("BinaryData");
             return new XElement("BinaryData", new XElement(NS + "Content", binary.Value.Trim()),
                 new XElement(NS + "FileName", (string)binary.Attribute("filename") ?? ""), new XElement(NS + "MimeType", (string)binary.Attribute("mimetype") ?? ""));
         }
 
         private void setBinaryData(XElement obj, string attribute, string content, string fileName, string mimeType)
         {
-            XElement binary = obj.Elements("binary").FirstOrDefault(b => string.Equals((string)b.Attribute("name"), attribute, StringComparison.OrdinalIgnoreCase));
+            XElement binary = child(obj, "binary", attribute);
             if (binary == null) obj.Add(binary = new XElement("binary", new XAttribute("name", attribute)));
             binary.SetAttributeValue("filename", fileName ?? "");
             binary.SetAttributeValue("mimetype", mimeType ?? "");
@@ -435,7 +442,7 @@ namespace WebServicesStandIn
             else
             {
                 value = attributeValue(obj, attribute.Trim());
-                XElement stored = obj.Elements("attribute").FirstOrDefault(a => string.Equals((string)a.Attribute("name"), name, StringComparison.OrdinalIgnoreCase));
+                XElement stored = child(obj, "attribute", name);
                 if (stored != null && stored.HasElements)
                 {
                     element.Add(new XElement(NS + "ChildElements", stored.Elements().Select(structure)));
