@@ -148,7 +148,7 @@ namespace WebServicesStandIn
             switch (name)
             {
                 case "QueryObjects":
-                    return queryObjects(user, text(operation, "query"), text(operation, "criteria"), text(operation, "sortBy"), text(operation, "attributes"));
+                    return queryObjects(user, text(operation, "query"), text(operation, "criteria"), text(operation, "sortBy"), text(operation, "attributes"), text(operation, "options"));
                 case "GetAttributeAsString":
                     return attributeValue(find(text(operation, "objectId")), text(operation, "attribute"));
                 case "SetAttribute":
@@ -359,9 +359,10 @@ namespace WebServicesStandIn
 
         /// <summary>
         /// Query: [id,id,...] then relation steps: .subobjects (objects whose parent it is),
-        /// .currentuser (after [UM]) or the name of an attribute that holds related ids.
+        /// .currentuser (after [UM]) or the name of an attribute that holds related ids. Options that
+        /// are a whole number limit the number of objects returned.
         /// </summary>
-        private XElement queryObjects(XElement user, string query, string criteria, string sortBy, string attributes)
+        private XElement queryObjects(XElement user, string query, string criteria, string sortBy, string attributes, string options)
         {
             query = (query ?? "").Trim();
             int close = query.IndexOf(']');
@@ -386,6 +387,9 @@ namespace WebServicesStandIn
             }
             if (!string.IsNullOrWhiteSpace(sortBy))
                 current = current.OrderBy(o => attributeValue(o, sortBy.Trim()), StringComparer.Ordinal).ToList();
+            int total = current.Count, limit;
+            if (int.TryParse((options ?? "").Trim(), out limit) && limit >= 0)
+                current = current.Take(limit).ToList();
 
             List<string> attributeList = splitTopLevel(attributes ?? "");
             XElement children = new XElement(NS + "ChildElements");
@@ -397,7 +401,7 @@ namespace WebServicesStandIn
                 children.Add(new XElement(NS + "GenericElement", new XAttribute(I + "type", "ResultObject"), values, new XElement(NS + "Id", (string)obj.Attribute("id"))));
             }
             return new XElement("ResultSet", children, new XElement(NS + "FirstIndex", 0), new XElement(NS + "MaxCount", current.Count),
-                new XElement(NS + "TotalResults", current.Count), new XElement(NS + "TotalResultsReturned", current.Count));
+                new XElement(NS + "TotalResults", total), new XElement(NS + "TotalResultsReturned", current.Count));
         }
 
         private IEnumerable<XElement> related(XElement obj, string relation)
@@ -441,8 +445,11 @@ namespace WebServicesStandIn
             }
             else
             {
-                value = attributeValue(obj, attribute.Trim());
                 XElement stored = child(obj, "attribute", name);
+                // An attribute that the object does not hold is sent with no value.
+                if (stored == null && !FIELDS.Contains(name.ToLowerInvariant()))
+                    return null;
+                value = attributeValue(obj, attribute.Trim());
                 if (stored != null && stored.HasElements)
                 {
                     element.Add(new XElement(NS + "ChildElements", stored.Elements().Select(structure)));

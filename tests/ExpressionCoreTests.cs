@@ -51,6 +51,10 @@ public class ExpressionCoreTests
         Assert.Equal("n=7", Eval("'n=' + (10 - 3)"));
         Assert.Equal(14, Eval("2 + 3 * 4"));
         Assert.Equal(3.5, Eval("7 / 2.0"));
+        Assert.Equal(3.5, Eval("7 / 2"));
+        Assert.Equal(1, Eval("7 % 3"));
+        Assert.Equal(2020, Eval("GetYear(#2020-01-05#)"));
+        Assert.Equal(new DateTime(2020, 1, 5, 13, 45, 0), Eval("#2020-01-05 13:45#"));
         Assert.Equal(-3, Eval("-(1 + 2)"));
     }
 

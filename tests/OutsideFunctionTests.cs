@@ -34,12 +34,15 @@ public class OutsideFunctionTests : IDisposable
     [Fact]
     public void WebServiceQueries()
     {
-        Assert.Equal("{{[\"id\",\"name\",\"who\",\"next\"], {\"PG.1.23\",\"Invoicing\",\"Finance\",\"PG.1.24\"}, {\"PG.1.24\",\"Shipping\",\"\",\"\"}}}",
+        Assert.Equal("{{[\"id\",\"name\",\"who\",\"next\"], {\"PG.1.23\",\"Invoicing\",\"Finance\",\"PG.1.24\"}, {\"PG.1.24\",\"Shipping\",[null],\"\"}}}",
             Show("From('[PG.1].subobjects', 'typename=\"process\"', 'name', 'id,name,owner(as=\"who\"),related(relation=\"flowsto\", as=\"next\")')"));
         Assert.Equal("[\"PG.1.23\",\"PG.1.24\"]", Show("QueryObjects('[PG.1].subobjects', 'NOT typename=\"attachment\"', '', 'id')"));
         Assert.Equal(2, E("QueryObjectsCount('[PG.1].subobjects', '', '')"));
         Assert.Equal(5.0, E("QueryObjectsSum('[SC.12].subobjects', 'typename=\"measure\"', 'weight', '')"));
         Assert.Equal(2.5, E("QueryObjectsAverage('[SC.12].subobjects', 'typename=\"measure\"', 'weight', '')"));
+        Assert.Equal(1333.5, E("QueryObjectsSum('[PG.3].subobjects', '', 'cost', '')"));
+        Assert.Equal(333.375, E("QueryObjectsAverage('[PG.3].subobjects', '', 'cost', '')"));
+        Assert.Equal(2, E("DataSetSize(From('[PG.3].subobjects', '', 'id', 'id,name', '2'))"));
         Assert.Equal("Invoicing", E("QueryObjectsFirstAttribute('[PG.1].subobjects', '', 'name', 'name')"));
         Assert.Equal("Invoicing;Shipping", E("QueryObjectsConcatenate('[PG.1].subobjects', '', 'name', 'name', '', ';')"));
         Assert.Equal("scorecard;measure;period", E("QueryObjectsUnique('[SC.12].subobjects', '', '', 'typename', '', ';')"));

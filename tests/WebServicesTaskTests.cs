@@ -16,7 +16,7 @@ public class WebServicesTaskTests
         File.WriteAllText(Path.Combine(run.Directory, "notes.txt"), "notes");
         run.Run(standIn.Settings,
             "<webservicescreateorupdate><headerproperty name='sourcequery' value='[PG.1].subobjects' /><headerproperty name='sourcecriteria' value='typename=\"process\"' />" +
-            "<headerproperty name='sourceattributes' value='name,owner' /><headerproperty name='createnamespace' value='PG.2' />" +
+            "<headerproperty name='sourceattributes' value='name,owner' /><headerproperty name='owner' value='' /><headerproperty name='createnamespace' value='PG.2' />" +
             "<rowproperty name='identifierquery' value='[PG.2].subobjects' /><rowproperty name='identifiercriteria' expression=\"'name=&quot;' + [name] + '&quot;'\" />" +
             "<attribute name='typename' value='process' /><attribute name='name' expression='[name]' /><attribute name='parentelementid' value='PG.2' />" +
             "<attribute name='owner' expression=\"[owner] + '!'\" /><attribute name='description' value='copied' setseparately='true' />" +

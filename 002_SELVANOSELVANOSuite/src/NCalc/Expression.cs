@@ -198,6 +198,9 @@ namespace NCalc
             int rank = Math.Max(numericRank(left), numericRank(right));
             if (numericRank(left) == 0 || numericRank(right) == 0)
                 throw new InvalidOperationException("Operator " + type + " cannot be applied to " + typeName(left) + " and " + typeName(right));
+            // Two whole numbers divide as double: 7 / 2 is 3.5
+            if (type == BinaryExpressionType.Div && rank <= 2)
+                rank = 3;
             switch (rank)
             {
                 case 1: return arithmetic(type, Convert.ToInt32(left), Convert.ToInt32(right));

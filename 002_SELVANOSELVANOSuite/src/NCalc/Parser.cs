@@ -9,6 +9,7 @@ namespace NCalc
     /// <summary>
     /// Recursive-descent parser from expression text to a LogicalExpression tree. Precedence, lowest
     /// first: or; and; not; comparisons; bitwise; shifts; + -; * / %; unary - ~; primary.
+    /// Literals: 'string', numbers, true, false and dates such as #2020-01-05 13:45#.
     /// </summary>
     public class Parser
     {
@@ -195,6 +196,16 @@ namespace NCalc
                 string name = text.Substring(position + 1, end - position - 1);
                 position = end + 1;
                 return new Identifier(name);
+            }
+            if (c == '#')
+            {
+                int end = text.IndexOf('#', position + 1);
+                if (end < 0) throw error("missing \"#\"");
+                DateTime date;
+                if (!DateTime.TryParse(text.Substring(position + 1, end - position - 1), CultureInfo.InvariantCulture, DateTimeStyles.None, out date))
+                    throw error("invalid date");
+                position = end + 1;
+                return new ValueExpression(date);
             }
             if (char.IsDigit(c) || (c == '.' && position + 1 < text.Length && char.IsDigit(text[position + 1])))
                 return new ValueExpression(parseNumber());

@@ -12,7 +12,7 @@ namespace NCalc.Domain
     }
 
     /// <summary>
-    /// A literal: Int32, Double, Boolean or String.
+    /// A literal: Int32, Double, Boolean, String or DateTime.
     /// </summary>
     public class ValueExpression : LogicalExpression
     {
@@ -29,6 +29,8 @@ namespace NCalc.Domain
                 return "'" + ((string)Value).Replace("\\", "\\\\").Replace("'", "\\'") + "'";
             if (Value is bool)
                 return (bool)Value ? "true" : "false";
+            if (Value is System.DateTime)
+                return "#" + ((System.DateTime)Value).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture) + "#";
             return System.Convert.ToString(Value, CultureInfo.InvariantCulture);
         }
     }
