@@ -413,7 +413,8 @@ namespace WebServicesStandIn
 
         /// <summary>
         /// One queried attribute: a(as="alias"), related(relation="R", as="alias"),
-        /// values(series="S") or a plain attribute name.
+        /// values(series="S") or a plain attribute name. Null, which XElement.Add skips, for an
+        /// attribute that the object does not hold.
         /// </summary>
         private XElement valueElement(XElement obj, string attribute)
         {
