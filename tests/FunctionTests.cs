@@ -42,6 +42,7 @@ public class FunctionTests
         Assert.Equal(2, E("DataSetSize(Intersect([ds], Where([ds], '[age] > 26')))"));
         Assert.Equal("{{[\"name\",\"age\",\"city\",\"town\",\"country\"], {\"bob\",30,\"oslo\",\"oslo\",\"no\"}, {\"cid\",40,\"oslo\",\"oslo\",\"no\"}}}", Show("InnerJoin([ds], [towns], '[city] = [town]')"));
         Assert.Equal(2, E("DataSetSize(InnerJoinEquals([ds], [towns], 'city', 'town'))"));
+        Assert.Equal(0, E("DataSetSize(InnerJoinEquals(AddDataSetRow(CreateDataSet(StringToArray('c', ',')), NullValue()), [towns], 'c', 'town'))"));
         Assert.Equal(3, E("DataSetSize(LeftJoin([ds], [towns], '[city] = [town]'))"));
         Assert.Equal(3, E("DataSetSize(RightJoin([ds], [towns], '[city] = [town]'))"));
         Assert.Equal(4, E("DataSetSize(FullOuterJoin([ds], [towns], '[city] = [town]'))"));
@@ -50,6 +51,7 @@ public class FunctionTests
         Assert.Equal("[\"bob\",\"oslo\",\"ann\",\"rome\",\"cid\",\"oslo\"]", Show("DataSetColumnToArray(Split([ds], 'part', 'ItemsToArray([name], [city])'), 'part')"));
         vars["tree"] = E("AddDataSetRow(AddDataSetRow(CreateDataSet(StringToArray('iid,oid,pid', ',')), 'i1', 'o1', ''), 'i2', 'o2', 'o1')");
         Assert.Equal("[\"i2\",\"o2\",\"o1\",\"i2\",\"i1\",1]", Show("DataSetRowToArray(BuildHierarchy([tree], 'iid', 'oid', 'pid', 'hid', 'hpid', 'level'), 2)"));
+        Assert.Equal("[\"i3\",\"o3\",[null],\"i3\",\"root\",0]", Show("DataSetRowToArray(BuildHierarchy(AddDataSetRow([tree], 'i3', 'o3', NullValue()), 'iid', 'oid', 'pid', 'hid', 'hpid', 'level'), 3)"));
     }
 
     [Fact]
@@ -62,6 +64,7 @@ public class FunctionTests
         Assert.Equal("[\"a\",\"b\",\"a\",\"c\"]", Show("ArrayReverse([a])"));
         Assert.Equal("[\"a\",\"a\"]", Show("ArrayWhere([a], '[item] = \\'a\\'')"));
         Assert.Equal("[\"c\",\"a\",\"b\",\"a\",\"z\"]", Show("ArrayUnion([a], ItemsToArray('z'))"));
+        Assert.Equal("[\"c\",\"a\",\"b\",\"a\"]", Show("ArrayUnion([a], NullValue())"));
         Assert.Equal("[\"a\",\"a\"]", Show("ArrayIntersect([a], ItemsToArray('a', 'q'))"));
         Assert.Equal("[\"c\",\"b\"]", Show("ArrayExcept([a], ItemsToArray('a'))"));
         Assert.Equal("[\"c\",\"a\",\"b\"]", Show("ArrayUnique([a])"));
@@ -76,6 +79,7 @@ public class FunctionTests
         Assert.Equal(2.0, E("Average(ItemsToArray(1, 2, 3))"));
         Assert.Equal(true, E("Maximum(ItemsToArray(1, 7, 3)) = 7 and Minimum(ItemsToArray(4, 7, 3)) = 3"));
         Assert.Equal(5.5, E("Median(ItemsToArray(4, 7, 3, 10))"));
+        Assert.Equal("[[null],[null],[null]]", Show("ItemsToArray(Maximum(ItemsToArray(NullValue())), Minimum(ItemsToArray(NullValue())), Median(ItemsToArray(NullValue())))"));
     }
 
     [Fact]
@@ -84,7 +88,7 @@ public class FunctionTests
         Assert.Equal(true, E("Contains('hello', 'ell') and StartsWith('hello', 'he') and EndsWith('hello', 'lo')"));
         Assert.Equal(3, E("LastIndexOf('hello', 'l')"));
         Assert.Equal("ell|llo|5", E("Substring('hello', 1, 3) + '|' + Substring('hello', 2) + '|' + Length('hello')"));
-        Assert.Equal('e', E("CharAt('hello', 1)"));
+        Assert.Equal("e", E("CharAt('hello', 1)"));
         Assert.Equal("a+b+c", E("Replace('a-b-c', '-', '+')"));
         Assert.Equal("xx|xx", E("Trim('  xx  ') + '|' + Trim('--xx--', StringToArray('-', ','))"));
         Assert.Equal("abc ABC", E("ToLower('AbC') + ' ' + ToUpper('AbC')"));

@@ -37,6 +37,22 @@ public class LibraryClassTests
             "Ordering|Active|Delivery|2017-01-02 08:00|99.00|" + new DateTime(2017, 1, 2).ToString("") },
             table.rows.Select(r => string.Join("|", r.cells.Select(c => c.formattedValue))));
         Assert.Same(table, report.runReport());
+
+        // A longer second path feeds path 0's end columns; raw values stay unformatted, a link or not.
+        var configuration = Configuration();
+        configuration.connections[0][0].portalLinkAttributes = new[] { "status" };
+        configuration.connections = new[] { configuration.connections[0], new[] { configuration.connections[0][0],
+            new ImpactAnalysisNode { elementTypes = new[] { "process" }, connectionToNext = new[] { "flowsto" } }, configuration.connections[0][1] } };
+        table = new ImpactAnalysisReport(configuration, context).runReport();
+        Assert.Equal("Ordering|Active|Billing & <payment>|2016-11-27T17:16:29.411Z|1234.5|2016-11-27T17:16:29.411Z", string.Join("|", table.rows[0].cells.Select(c => c.rawValue)));
+
+        // Relation names of a middle level go only to the right ends reached through them.
+        table = new ImpactAnalysisReport(new ImpactAnalysisConfiguration { modelsQuery = "[PG.3]", connections = new[] { new[] {
+            new ImpactAnalysisNode { customQuery = "[PG.3]", attributes = new[] { "name" }, attributeLabels = new[] { "Model" } },
+            new ImpactAnalysisNode { elementTypes = new[] { "process" }, connectionToPrevious = new[] { "parent" }, connectionToNext = new[] { "flowsto" }, connectionToPreviousAsAttribute = true, connectionToNextAsAttribute = true },
+            new ImpactAnalysisNode { elementTypes = new[] { "process" }, attributes = new[] { "name" }, attributeLabels = new[] { "Process" } } } } }, context).runReport();
+        Assert.Equal(new[] { "Order process|parent|flowsto|Billing & <payment>", "Order process|parent, parent|flowsto, flowsto|Delivery" },
+            table.rows.Select(r => string.Join("|", r.cells.Select(c => c.rawValue))));
     }
 
     [Fact]
@@ -60,6 +76,8 @@ public class LibraryClassTests
             Assert.Equal(11, store.getFileAsByteArray("templates\\page").Length);
             Assert.False(store.existsFile("templates/other"));
         }
+        using (var trailing = new FileStore(root + Path.DirectorySeparatorChar, new List<string> { "html" }, FileStoreMode.OnlyCache, true))
+            Assert.Equal("<p>page</p>", trailing.getFileAsString("templates/page"));
         using var cached = new FileStore(root, new List<string> { "html" }, FileStoreMode.OnlyCache, true);
         File.WriteAllText(Path.Combine(root, "late.html"), "late");
         Assert.False(cached.existsFile("late"));

@@ -1,5 +1,8 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
+using SELVANO.SELVANOSuite.WebServicesExtensions;
 using Xunit;
 
 public class MetricsAndModellingTaskTests
@@ -65,5 +68,13 @@ public class MetricsAndModellingTaskTests
         run = new Workbench().Run(standIn.Settings, "<modellingclientdeleteelement><headerproperty name='sourceobjects' expression=\"ItemsToArray('PG.1.0')\" /></modellingclientdeleteelement>");
         Assert.Equal(255, run.ExitCode);
         Assert.Contains("SELVANO Modelling Client returned an error code 1. Error occurred when deleting element (elementId=\"0\"", run.Log);
+
+        // Without a username the sign-in fails, and each later call signs in again, the first call included.
+        var context = new SELVANOWebServicesExtensionsContext(new Dictionary<string, string>(), new[] { ContextService.Logger, ContextService.MetricsClient, ContextService.ModelingClient });
+        for (int i = 0; i < 2; i++)
+        {
+            Assert.Contains("when authenticating to server", Assert.ThrowsAny<Exception>(() => context.getMetricsClient().getModelIdByName("Metrics model")).Message);
+            Assert.Contains("when authenticating to server", Assert.ThrowsAny<Exception>(() => context.getModellingClient().openModel(1)).Message);
+        }
     }
 }

@@ -50,7 +50,7 @@ public class OutsideFunctionTests : IDisposable
         Assert.Equal("[\"Invoicing\",\"Finance\"]", Show("GetAttributes('PG.1.23', 'name,owner')"));
         Assert.Equal("http://127.0.0.1:" + standIn.Port + "/portal/PG.1.23?view=Management", E("GetPortalUrl('PG.1.23', 'Management', '')"));
         Assert.Matches("^[0-9a-f-]{36}$", (string)E("WsSessionId()"));
-        Assert.Equal(true, E("BelongsToGroup('Administrators') and not BelongsToGroup('Nobody')"));
+        Assert.Equal(true, E("BelongsToGroup('Administrators') and not BelongsToGroup('Nobody') and not BelongsToGroup('Nobody\" OR name<>\"x')"));
         Assert.Equal("UM.1 Administrator", E("CurrentUser() + ' ' + CurrentUser('name')"));
         Assert.Equal("[\"Process model/Invoicing\"]", Show("DiagramPath('PG.1.40', 'name', 'parent', '/', '')"));
         Assert.Equal("SC.12.31", E("LatestValuePeriod('SC.12.20', 'actual')"));

@@ -1,6 +1,9 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
+using SELVANO.SELVANOSuite.WebServicesExtensions;
 using Xunit;
 
 public class WebServicesTaskTests
@@ -134,6 +137,10 @@ public class WebServicesTaskTests
         Assert.Equal(255, run.ExitCode);
         Assert.Contains("Error in Web Services' Authenticate method.", run.Log);
         Assert.Contains("Authentication failed for user \"admin\"", run.Log);
+        var settings = new Dictionary<string, string> { { "qprwebserviceaddress", "http://127.0.0.1:" + standIn.Port + "/" }, { "username", "admin" }, { "password", "wrong" } };
+        IWebServicesClient client = new SELVANOWebServicesExtensionsContext(settings, new[] { ContextService.Logger, ContextService.WebServices }).getWebServicesClient();
+        for (int i = 0; i < 2; i++)
+            Assert.Contains("Error in Web Services' Authenticate method.", Assert.Throws<Exception>(() => client.queryObjects("[PG.1]", "", "", "name", "")).Message);
 
         string passedSession = "qprwebserviceaddress=\"http://127.0.0.1:" + standIn.Port + "/\" qprauthenticationmode=\"passedsession\" webservicesessionid=";
         string validate = "<performobjectoperation><headerproperty name='objectid' value='PG.1' /><headerproperty name='operation' value='validate' /></performobjectoperation>";

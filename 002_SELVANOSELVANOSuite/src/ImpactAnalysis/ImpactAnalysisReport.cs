@@ -181,6 +181,9 @@ namespace SELVANO.SELVANOSuite.ImpactAnalysis {
             } else {
                 logicalLevel = configuration.connections[path][physicalLevel].matchingLevel - 1;
             }
+            // Path 0's node for this level; a logical level beyond path 0's length falls back to
+            // path 0's last node, as in getQueryAttributes.
+            ImpactAnalysisNode pathZeroNode = configuration.connections[0][Math.Min(logicalLevel, configuration.connections[0].Length - 1)];
 
             List<string> attributes = getQueryAttributes(path, physicalLevel, logicalLevel);
             string instancesParam = "";
@@ -262,7 +265,7 @@ namespace SELVANO.SELVANOSuite.ImpactAnalysis {
                 }
                 // Column attributes always come from path 0's node at the logical level, so every
                 // path fills the same columns.
-                foreach (string attribute in (configuration.connections[0][logicalLevel].attributes == null) ? new string[0] : configuration.connections[0][logicalLevel].attributes) {
+                foreach (string attribute in (pathZeroNode.attributes == null) ? new string[0] : pathZeroNode.attributes) {
                     if (attribute.IndexOf(CHAINED_ATTRIBUTE_SEPARATOR) > -1) {
                         // Node attribute
                         var attributeValue = getChainedAttributeValue(instanceId, attribute.Substring(0, attribute.LastIndexOf(CHAINED_ATTRIBUTE_SEPARATOR)).Split(CHAINED_ATTRIBUTE_SEPARATOR), attribute.Substring(attribute.LastIndexOf(CHAINED_ATTRIBUTE_SEPARATOR) + 1));
@@ -350,9 +353,10 @@ namespace SELVANO.SELVANOSuite.ImpactAnalysis {
                         var middleRightSplitLeft = middleRight.Substring(0, middleRightSplit);
                         if (leftMiddleLevel == middleRightSplitLeft) {
                             // result[leftLevel] exists because the same left id was added in the
-                            // loop above.
+                            // loop above. Only the right id of this right link gets the names.
                             foreach (var rightLevel in result[leftLevel].Keys) {
                                 var rightMiddleLevel = rightLevel;
+                                if (rightMiddleLevel != middleRight.Substring(middleRightSplit + 1)) continue;
                                 if (!result[leftLevel][rightMiddleLevel].ContainsKey("level" + logicalLevel + "_leftRelation")) {
                                     result[leftLevel][rightMiddleLevel].Add("level" + logicalLevel + "_leftRelation", new List<string>());
                                 }
@@ -438,7 +442,7 @@ namespace SELVANO.SELVANOSuite.ImpactAnalysis {
                                 // exception is preserveNonMatching, which keeps them under the key
                                 // "null". Only the first unmatched end of each left-most id is
                                 // kept.
-                                if (configuration.connections[0][logicalLevel].preserveNonMatching) {
+                                if (pathZeroNode.preserveNonMatching) {
                                     if (!newLeftMostObject.ContainsKey("null")) newLeftMostObject.Add("null", pathData[path][leftMostKey][middleLevel]);
                                 }
                             }
@@ -552,7 +556,7 @@ namespace SELVANO.SELVANOSuite.ImpactAnalysis {
                         tableCell.formattedValue = prefix + "<img src=\"" + WebUtility.HtmlEncode(combinedLeftAttributes[leftKey][attributeKey]) + "\"></img>" + suffix;
                         tableCell.sortValue = combinedLeftAttributes[leftKey][attributeKey];
                     } else if (combinedLeftAttributes.ContainsKey(leftKey) && combinedLeftAttributes[leftKey].ContainsKey(attributeKey)) {
-                        tableCell.rawValue = mapValue(combinedLeftAttributes[leftKey][attributeKey]) + suffix;
+                        tableCell.rawValue = mapValue(combinedLeftAttributes[leftKey][attributeKey]);
                         tableCell.formattedValue = prefix + WebUtility.HtmlEncode(formatValue(mapValue(combinedLeftAttributes[leftKey][attributeKey]), getColumnDatatype(column), getColumnFormatting(column))) + suffix;
                         tableCell.sortValue = mapValue(combinedLeftAttributes[leftKey][attributeKey]);
                         
@@ -620,7 +624,7 @@ namespace SELVANO.SELVANOSuite.ImpactAnalysis {
                             tableCell.formattedValue = prefix + "<img src=\"" + WebUtility.HtmlEncode(combinedRightAttributes[rightKey][attributeKey]) + "\"></img>" + suffix;
                             tableCell.sortValue = combinedRightAttributes[rightKey][attributeKey];
                         } else if (combinedRightAttributes.ContainsKey(rightKey) && combinedRightAttributes[rightKey].ContainsKey(attributeKey)) {
-                            tableCell.rawValue = prefix + WebUtility.HtmlEncode(formatValue(mapValue(combinedRightAttributes[rightKey][attributeKey]), getColumnDatatype(column), getColumnFormatting(column))) + suffix;
+                            tableCell.rawValue = mapValue(combinedRightAttributes[rightKey][attributeKey]);
                             tableCell.formattedValue = prefix + WebUtility.HtmlEncode(formatValue(mapValue(combinedRightAttributes[rightKey][attributeKey]), getColumnDatatype(column), getColumnFormatting(column))) + suffix;
                             tableCell.sortValue = mapValue(combinedRightAttributes[rightKey][attributeKey]);
                         } else {

@@ -292,8 +292,9 @@ namespace SELVANO.SELVANOSuite.WebServicesExtensions
                     }
                     // Cache keys are the path relative to the root with a leading backslash, e.g.
                     // root "X:\T" and file "X:\T\a\b.html" give "\a\b.html"; this matches the form
-                    // lookups are normalized to, whatever the separator of the system.
-                    String relativePath = fullPath.Substring(filesRootPath.Length + 1).Replace(Path.DirectorySeparatorChar, '\\');
+                    // lookups are normalized to, whatever the separator of the system, and with or
+                    // without a separator at the end of the root.
+                    String relativePath = Path.GetRelativePath(filesRootPath, fullPath).Replace(Path.DirectorySeparatorChar, '\\');
                     // Add throws on a duplicate key. Each file gets one key, so duplicates do not
                     // arise within a single pass.
                     filesCache.Add("\\" + relativePath, file);
@@ -319,9 +320,9 @@ namespace SELVANO.SELVANOSuite.WebServicesExtensions
             using (FileStream fs = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.Read))
             {
                 bytes = new byte[fs.Length];
-                // A single Read call is assumed to fill the buffer. The cast limits files to int
-                // range, about 2 GB.
-                fs.Read(bytes, 0, (int)fs.Length);
+                // Reads until the buffer is full, however many reads that takes. The cast limits
+                // files to int range, about 2 GB.
+                fs.ReadExactly(bytes, 0, (int)fs.Length);
             }
             return bytes;
         }

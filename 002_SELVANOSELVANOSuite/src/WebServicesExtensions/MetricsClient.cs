@@ -31,7 +31,9 @@ namespace SELVANO.SELVANOSuite.WebServicesExtensions {
 		private void checkClientOpened() {
 
 			if(client == null) {
-				client = new SCClient.SCApplication();
+				// The field is set only once connecting and signing in have succeeded, so a failed
+				// attempt is made again on the next call.
+				SCClient.SCApplication client = new SCClient.SCApplication();
 				int retVal;
 				// An empty or missing port setting falls back to DEFAULT_PORT; a non-numeric value
 				// makes int.Parse throw before any connection attempt.
@@ -42,14 +44,9 @@ namespace SELVANO.SELVANOSuite.WebServicesExtensions {
 				try {
 					retVal = client.ConnectToServer(context.getOptionalApplicationSetting("servername", ""), int.Parse(port));
 				} catch(Exception e) {
-					// int.Parse(port) is evaluated again here, so this message can only be built
-					// when the port parsed successfully before.
-					throw new Exception("Error in connecting to Metrics server using following settings; servername: " + context.getOptionalApplicationSetting("servername", "") + ", port: " + int.Parse(port), e);
+					throw new Exception("Error in connecting to Metrics server using following settings; servername: " + context.getOptionalApplicationSetting("servername", "") + ", port: " + port, e);
 				}
 
-				// The client field is already set at this point, so if the return code check
-				// throws, later calls skip connecting and logging in and reuse an unauthenticated
-				// client.
 				checkReturnCode(retVal, "connecting to server");
 
 				//show window or not in metrics clients (visible for debugging)
@@ -68,7 +65,7 @@ namespace SELVANO.SELVANOSuite.WebServicesExtensions {
 				}
 
 				checkReturnCode(retVal, "authenticating to server");
-
+				this.client = client;
 			}
 		}
 
@@ -180,7 +177,7 @@ namespace SELVANO.SELVANOSuite.WebServicesExtensions {
 
 		//gets the Metrics modelId by model name
 		public int getModelIdByName(string modelName) {
-
+			checkClientOpened();
 			object models;
 			int retVal = client.GetModels(out models);
 			checkReturnCode(retVal, "getting models");

@@ -35,7 +35,9 @@ namespace SELVANO.SELVANOSuite.WebServicesExtensions {
 		private void checkClientOpened() {
 
 			if(client == null) {
-				client = new proguide.PGApplication();
+				// The field is set only once connecting and signing in have succeeded, so a failed
+				// attempt is made again on the next call.
+				proguide.PGApplication client = new proguide.PGApplication();
 				string port = context.getOptionalApplicationSetting("modellingserverport", null);
 				if(string.IsNullOrEmpty(port))
 					port = "" + DEFAULT_PORT;
@@ -43,7 +45,7 @@ namespace SELVANO.SELVANOSuite.WebServicesExtensions {
 				try {
 					retVal = client.ConnectToServer(context.getOptionalApplicationSetting("servername", ""), int.Parse(port));
 				} catch(Exception e) {
-					throw new Exception("Error in connecting to BizArchitecture server using following settings; servername: " + context.getOptionalApplicationSetting("servername", "") + ", port: " + int.Parse(port), e);
+					throw new Exception("Error in connecting to BizArchitecture server using following settings; servername: " + context.getOptionalApplicationSetting("servername", "") + ", port: " + port, e);
 				}
 				checkReturnCode(retVal, "connecting to server");
 
@@ -51,9 +53,8 @@ namespace SELVANO.SELVANOSuite.WebServicesExtensions {
 				string show = context.getOptionalApplicationSetting("showclient", null);
 				if(string.IsNullOrEmpty(show))
 					show = "0";
-				// Note the mapping: a setting of 1 selects UIMode.None and anything else selects
-				// UIMode.Normal.
-				client.SetUIMode(int.Parse(show) == 1 ? proguide.UIMode.None : proguide.UIMode.Normal);
+				// A setting of 1 shows the client (UIMode.Normal); anything else hides it.
+				client.SetUIMode(int.Parse(show) == 1 ? proguide.UIMode.Normal : proguide.UIMode.None);
 				try {
 				// Unlike the Metrics client, an unset domain is sent as an empty string, not null.
 				retVal = client.Authenticate(context.getOptionalApplicationSetting("username", ""), context.getOptionalApplicationSetting("password", ""), context.getOptionalApplicationSetting("domain", ""));
@@ -61,15 +62,15 @@ namespace SELVANO.SELVANOSuite.WebServicesExtensions {
 					throw new Exception("Error in authenticating to BizArchitecture server using following settings; username: " + context.getOptionalApplicationSetting("username", "") + ", domain: " + context.getOptionalApplicationSetting("domain", "") + ", length of password: " + context.getOptionalApplicationSetting("password", "").Length, e);
 				}
 				checkReturnCode(retVal, "authenticating to server");
-
+				this.client = client;
 			}
 		}
 
 		//opens model by id
 		public void openModel(int modelId) {
 			// Any model still open is closed with save=1 before opening another, so pending edits
-			// to it are kept. This also runs before checkClientOpened, so calling openModel
-			// directly needs the client already connected.
+			// to it are kept. A client not yet connected is connected first.
+			checkClientOpened();
 			closeModel(1);
 			object model;
 			int retVal;

@@ -16,7 +16,8 @@ namespace SELVANO.SELVANOSuite.WebServicesExtensions
     {
         /// <summary>
         /// The client is created lazily. Every public call checks this field for null and runs
-        /// authenticate first, so null means no connection has been made yet.
+        /// authenticate first, so null means no connection has been made yet, or the last sign-in
+        /// failed and is to be tried again.
         /// </summary>
         private ServiceClient webServiceClient;
         /// <summary>
@@ -105,6 +106,7 @@ namespace SELVANO.SELVANOSuite.WebServicesExtensions
                 }
                 catch (Exception ex)
                 {
+                    webServiceClient = null;
                     // The original exception is kept as the inner exception. The message shows the
                     // username and address but not the password.
                     throw new Exception("Error in Web Services' Authenticate method. There may be a problem with authentication method or user crendentials. Check also that SELVANO Web Services is up and running. \r\nUsername: " +
@@ -117,7 +119,10 @@ namespace SELVANO.SELVANOSuite.WebServicesExtensions
                 // In passedsession mode the caller must supply the id, because this client never
                 // obtains one itself.
                 if (string.IsNullOrEmpty(webServiceSessionId))
+                {
+                    webServiceClient = null;
                     throw new Exception("SELVANO Web services' session id is not passed as a parameter.");
+                }
             }
         }
 
@@ -130,14 +135,15 @@ namespace SELVANO.SELVANOSuite.WebServicesExtensions
             // close.
             if (webServiceClient != null)
             {
-                // Any error from Close is discarded, so Dispose never throws.
+                // Any error from Close is discarded, so Dispose never throws; a client that cannot
+                // close (a faulted one) is aborted instead.
                 try
                 {
                     webServiceClient.Close();
                 }
                 catch (Exception e)
                 {
-                    //swallow
+                    webServiceClient.Abort();
                 }
             }
         }
@@ -201,15 +207,14 @@ namespace SELVANO.SELVANOSuite.WebServicesExtensions
             }
             catch (Exception ex)
             {
-                // The address in this message comes from the application setting, not from the
-                // address given to the constructor.
+                // The address in this message is the one given to the constructor.
                 throw new Exception(
                 "Error in Web Services QueryObjects with parameters: query=\"" + query +
                 "\", criteria=\"" + criteria +
                 "\", sortBy=\"" + sortBy +
                 "\", attributes=\"" + attributes + "\"" +
                     ", options=\"" + options + "\"" +
-                "\r\nAddress: " + context.getMandatoryApplicationSetting("qprwebserviceaddress"),
+                "\r\nAddress: " + webServiceAddress,
                         ex);
             }
             // The whole result set is formatted into the log line on every successful call.

@@ -135,14 +135,13 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
                         response = request.GetResponse();
                     } else throw exc;
                 }
-                var stream = response.GetResponseStream();
+                using (response)
+                using (var stream = response.GetResponseStream())
                 using (MemoryStream ms = new MemoryStream())
                 {
                     stream.CopyTo(ms);
                     content = ms.ToArray();
                 }
-
-                response.Close();
 
             }
             catch (Exception e)
@@ -290,12 +289,14 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
         public arrayunion(IFunctionArguments args, IContextManager context, IDictionary<String, Object> contextArguments)
             : base(args, context, contextArguments, 1, new String[] { "object[]", "object[]" }, false)
         {
-
+            // One argument (an array of arrays) flattens, two arguments join; a null second array
+            // still counts as given.
+            parameters = parameters.Take(args.getParametersLength()).ToArray();
         }
 
         public override Object evaluate()
         {
-            if (parameters.Length == 2 && parameters[1] != null)
+            if (parameters.Length == 2)
             {
                 var inputArray1 = (Object[])parameters[0];
                 var inputArray2 = (Object[])parameters[1];
@@ -525,7 +526,7 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
             BinaryData binaryData = null;
             binaryData = context.getWebServicesClient().getGraph(objectid, parameter);
 
-            if (binaryData.Content == null)
+            if (binaryData == null || binaryData.Content == null)
             {
                 return new byte[0];
             }
@@ -577,7 +578,8 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
         {
             var objectid = (String)parameters[0];
             var attribute = (String)parameters[1];
-            var returnAttribute = (String)parameters[2];
+            // Attribute names are compared lower-cased, as they are read below.
+            var returnAttribute = ((String)parameters[2])?.ToLower();
             var expression = (String)parameters[3];
 
             ResultSet results = context.getWebServicesClient().queryObjects("[" + objectid + "]", "", "", attribute, "");
@@ -669,7 +671,7 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
         {
             if (inputArray1 == null)
             {
-                return inputArray2;
+                return new Object[0];
             }
             else if (inputArray2 == null)
             {

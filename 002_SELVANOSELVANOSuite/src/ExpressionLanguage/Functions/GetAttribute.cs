@@ -57,8 +57,9 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
 
       string result = "";
 
-      // if single relation, the old way of doing it is used, link and second call for related things is not used
-      if ((relationsString == null || relationsString == "") && !inputId.Contains(","))
+      // if single relation, the old way of doing it is used, link and second call for related things is not used;
+      // a given model id goes with the query below, as it does for several ids
+      if ((relationsString == null || relationsString == "") && !inputId.Contains(",") && modelId == "")
       {
         result = context.getWebServicesClient().getAttributeAsString(inputId, requestedAttribute, language);
       }
@@ -70,8 +71,9 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
           // split relation Ids and handle them one by one so that results on step 1 are input in step 2
           var relationIds = relationsString.Split(INPUT_SEPARATOR, StringSplitOptions.RemoveEmptyEntries);
           HashSet<string> prevIds = new HashSet<string>();
-          // Starts the walk from the input ids. The set removes duplicates, and order is not kept.
-          var resultIds = prevIds = new HashSet<string>(inputId.Split(INPUT_SEPARATOR));
+          // Starts the walk from the input ids, empty entries removed. The set removes duplicates,
+          // and order is not kept.
+          var resultIds = prevIds = new HashSet<string>(inputId.Split(INPUT_SEPARATOR, StringSplitOptions.RemoveEmptyEntries));
 
           // Each relation is followed from the ids found by the previous step. Example: relations
           // "r1,r2" go from the input ids over r1, then over r2.
@@ -94,7 +96,7 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
               // comma-separated list of related ids.
               if (linkedResultSet.ChildElements[resIndex].ChildElements != null &&
                   linkedResultSet.ChildElements[resIndex].ChildElements.Length > 0 &&
-                  ((ValueElement)((ResultObject)linkedResultSet.ChildElements[resIndex]).ChildElements[0]).Value != "")
+                  !string.IsNullOrEmpty(((ValueElement)((ResultObject)linkedResultSet.ChildElements[resIndex]).ChildElements[0]).Value))
               {
                 // added the ID we found to the list of ones from which we try to query next attribute
                 foreach (var newIds in ((ValueElement)((ResultObject)linkedResultSet.ChildElements[resIndex]).ChildElements[0]).Value.Split(WEB_SERVICE_SEPARATOR, StringSplitOptions.RemoveEmptyEntries))

@@ -42,7 +42,7 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
 				// array.
 				if (res.ChildElements.Length > 1)
 					throw new Exception("Multiple objects were returned in \"getattributes\"");
-				for (int i=0; i<res.ChildElements[0].ChildElements.Length; i++)
+				for (int i=0; res.ChildElements[0].ChildElements != null && i<res.ChildElements[0].ChildElements.Length; i++)
 				{
 					// Values come back in the order the result elements hold them.
 					vals.Add(((ValueElement)((ResultObject)res.ChildElements[0]).ChildElements[i]).Value);

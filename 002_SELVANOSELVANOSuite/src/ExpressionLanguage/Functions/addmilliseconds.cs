@@ -13,7 +13,7 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
         /// Evaluates the function
         /// </summary>
         /// <param name="args"></param>
-        public addmilliseconds(IFunctionArguments args, WebServicesExtensions.IContextManager context, IDictionary<string, object> contextArguments) : base(args, context, contextArguments, 1, new string[] { "datetime", "double" }) { }
+        public addmilliseconds(IFunctionArguments args, WebServicesExtensions.IContextManager context, IDictionary<string, object> contextArguments) : base(args, context, contextArguments, 2, new string[] { "datetime", "double" }) { }
 
         /// <summary>
         /// Evaluates the function and returns the value

@@ -17,8 +17,9 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
         {
             string groupName = (string)parameters[0];
             if (string.IsNullOrEmpty(groupName)) return false;
-            // The group name goes into the filter inside double quotes.
-            ResultSet rs = context.getWebServicesClient().queryObjects("[UM].currentuser.groups", "name=\"" + groupName + "\"", "", "", "");
+            // The group name goes into the filter inside double quotes, its backslashes and quotes
+            // escaped so that it stays one value.
+            ResultSet rs = context.getWebServicesClient().queryObjects("[UM].currentuser.groups", "name=\"" + groupName.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"", "", "", "");
             if (rs != null && rs.ChildElements != null && rs.ChildElements.Length > 0) return true;
             return false;
         }

@@ -97,8 +97,8 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
                 string instanceId = (string)inputDataSet.getCell(instanceIdColumn, i);
                 string objectId = (string)inputDataSet.getCell(objectIdColumn, i);
                 string parentObjectId = (string)inputDataSet.getCell(parentIdColumn, i);
-                // Unknown parents, including an empty one, attach the row to the root.
-                if (!childObjects.ContainsKey(parentObjectId)) parentObjectId = ROOT_ID;
+                // Unknown parents, including an empty or null one, attach the row to the root.
+                if (parentObjectId == null || !childObjects.ContainsKey(parentObjectId)) parentObjectId = ROOT_ID;
                 childObjects[parentObjectId].Add(instanceId);
                 // If an instance id repeats, the last row wins for row number and object id, yet
                 // each row adds the id to its parent's list.

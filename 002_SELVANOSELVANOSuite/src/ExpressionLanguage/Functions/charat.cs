@@ -26,8 +26,8 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
             // Out-of-range indexes, negative ones included, give an empty string instead of
             // throwing.
             if (index < 0 || text.Length <= index) return "";
-            // Here the result is a char, e.g. index 1 of "abc" gives 'b'.
-            return text[index];
+            // The character comes back as a string, e.g. index 1 of "abc" gives "b".
+            return text[index].ToString();
         }
     }
 

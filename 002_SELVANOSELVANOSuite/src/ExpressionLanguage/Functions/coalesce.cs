@@ -258,8 +258,8 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
 
             string columnName = (string)parameters[1];
             if (string.IsNullOrEmpty(columnName)) throw new Exception("Column name must not be empty in DataSetColumnToArray");
-            // The column index is not checked for -1 before use.
             int colIndex = set.getColumnNumber(columnName);
+            if (colIndex == -1) throw new Exception("Column \"" + columnName + "\" not found.");
             List<object> array = new List<object>();
             for (int i = 0; i < set.rowsCount(); i++)
             {

@@ -24,8 +24,8 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
         public override object evaluate()
         {
             var time = parameters[0];
-            // A null time yields an empty string.
-            if (time == null) return "";
+            // A null time yields null.
+            if (time == null) return null;
             DateTime dt = (DateTime)time;
             // The zzz specifier in the default format appends the offset as signed hours and
             // minutes.

@@ -52,13 +52,14 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
             }
 
             var dataSet = new DataSet(allColumns.ToArray());
-            // Left row order is kept, and left rows without a match are dropped. Example: left
+            // Left row order is kept, and left rows without a match (a null join value included)
+            // are dropped. Example: left
             // Id,Name with (1,"a"),(2,"b") joined to right RefId,Score with (2,9) gives
             // Id,Name,RefId,Score with (2,"b",2,9).
             for (int i = 0; i < leftDataset.rowsCount(); i++)
             {
                 var cell = leftDataset.getCell(columnIndex1, i);
-                if (dict.ContainsKey(cell))
+                if (cell != null && dict.ContainsKey(cell))
                 {
                     // Left cells fill the first positions and right cells follow.
                     object[] newValues = new object[leftDataset.columnsCount() + rightDataset.columnsCount()];

@@ -27,7 +27,7 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
                 return null;
 
             // The MinValue sentinel also marks "nothing seen yet", so an array of only nulls
-            // returns Int64 of double.MinValue's rounded value path.
+            // returns null, as an empty array does.
             double maximumValue = double.MinValue;
 
             for (int i = 0; i < valuesArray.Length; i++)
@@ -53,8 +53,12 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
                 }
             }
 
-            // Whole results come back as long, so 7.0 returns 7L while 7.5 stays a double.
-            if (Math.Round(maximumValue) == maximumValue)
+            if (maximumValue == double.MinValue)
+                return null;
+
+            // Whole results within the range of long come back as long, so 7.0 returns 7L while
+            // 7.5 and 1e20 stay doubles.
+            if (Math.Round(maximumValue) == maximumValue && maximumValue >= long.MinValue && maximumValue < long.MaxValue)
             {
                 return Convert.ToInt64(maximumValue);
             }

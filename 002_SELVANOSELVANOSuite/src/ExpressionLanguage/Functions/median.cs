@@ -52,7 +52,9 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
             values.Sort();
 
             // With values 1, 3, 5, 9 the result is (3 + 5) / 2.0 = 4.0. An array of only nulls
-            // leaves this list empty and the indexing throws.
+            // leaves this list empty and gives null, as an empty array does.
+            if (values.Count == 0)
+                return null;
             if (values.Count % 2 == 0)  // Value count is even, calculating mean of the two central values
             {
                 return (values[values.Count / 2 - 1] + values[values.Count / 2]) / 2.0;

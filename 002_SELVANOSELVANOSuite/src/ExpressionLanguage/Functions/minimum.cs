@@ -27,7 +27,7 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
                 return null;
 
             // The MaxValue sentinel marks "nothing seen yet", so an array of only nulls ends with
-            // MaxValue still set.
+            // MaxValue still set and returns null, as an empty array does.
             double minimumValue = double.MaxValue;
 
             for (int i = 0; i < valuesArray.Length; i++)
@@ -53,8 +53,12 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
                 }
             }
 
-            // Whole results are returned as long, so 3.0 gives 3L and 2.5 stays a double.
-            if (Math.Round(minimumValue) == minimumValue)
+            if (minimumValue == double.MaxValue)
+                return null;
+
+            // Whole results within the range of long are returned as long, so 3.0 gives 3L and 2.5
+            // and -1e20 stay doubles.
+            if (Math.Round(minimumValue) == minimumValue && minimumValue >= long.MinValue && minimumValue < long.MaxValue)
             {
                 return Convert.ToInt64(minimumValue);
             }

@@ -32,8 +32,8 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
             int timeoutCommand = -1;
             if (parameters.Length > 3 && parameters[3] != null) timeoutCommand = (int)parameters[3];
 
-            // Connect to ODBC source
-            OdbcConnection conn = new OdbcConnection(connectionString);
+            // Connect to ODBC source; the connection and the command are disposed however this ends
+            using OdbcConnection conn = new OdbcConnection(connectionString);
             // The connection timeout is set before Open so that it applies to that attempt.
             if (!(timeoutConnect == -1)) conn.ConnectionTimeout = timeoutConnect;
             try
@@ -46,7 +46,7 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
             }
 
             // Create command
-            OdbcCommand cmd = conn.CreateCommand();
+            using OdbcCommand cmd = conn.CreateCommand();
             if (!(timeoutCommand == -1)) cmd.CommandTimeout = timeoutCommand;
             cmd.CommandText = sqlCommand;
 
@@ -99,8 +99,6 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
 
             // Close connection
             cmd.Dispose();
-            // Closing happens only on the success path; an exception after Open leaves the
-            // connection to be collected.
             conn.Close();
 
             return dataset;

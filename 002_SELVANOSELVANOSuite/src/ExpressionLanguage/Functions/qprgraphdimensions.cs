@@ -42,9 +42,9 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
             if (graph == null || graph.Content == null) return new int[] { 0, 0 };
 
             // Get dimensions
-            MemoryStream ms = new MemoryStream(graph.Content);
-            Image i = Image.FromStream(ms);
-            return new int[] { i.Width, i.Height };
+            using (MemoryStream ms = new MemoryStream(graph.Content))
+            using (Image i = Image.FromStream(ms))
+                return new int[] { i.Width, i.Height };
         }
     }
 }

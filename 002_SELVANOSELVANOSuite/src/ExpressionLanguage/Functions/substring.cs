@@ -29,8 +29,7 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
             if (!(value.Length > index))
                 return "";
 
-            // This reads a third slot that exists only if the caller's parameter array has three
-            // entries.
+            // The base pads a missing length with null, so the two-argument form reads null here.
             if (parameters[2] == null)
             {
                 return value.Substring(index);
