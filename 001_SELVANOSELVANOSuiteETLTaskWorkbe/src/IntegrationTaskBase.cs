@@ -30,7 +30,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench
             {
                 // The arguments are rebuilt for every header property, so an expression sees the
                 // common parameters plus the header properties declared above it. A header
-                // property with the same name as a common parameter makes Add throw.
+                // property with the same name as a common parameter replaces it.
                 Dictionary<string, object> argss = new Dictionary<string, object>();
                 foreach (string name in this.commonParameters.Keys)
                 {
@@ -38,7 +38,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench
                 }
                 foreach (string name in headerProperties.Keys)
                 {
-                    argss.Add(name, headerProperties[name]);
+                    argss[name] = headerProperties[name];
                 }
                 object value = null;
                 // A duplicate is caught only when the second occurrence is read, so the first one

@@ -82,15 +82,15 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.IntegrationTasks
             for (int i = 0; i < sourceObjects.Count; i++)
             {
                 Dictionary<string, object> args = new Dictionary<string, object>();
-                // Add throws when a header property has the same name as a common parameter.
-                // Source object fields use the indexer, so they override both.
+                // A header property replaces a common parameter of the same name, and source
+                // object fields override both.
                 foreach (string key in commonParameters.Keys)
                 {
                     args.Add(key, commonParameters[key]);
                 }
                 foreach (string key in headerProperties.Keys)
                 {
-                    args.Add(key, headerProperties[key]);
+                    args[key] = headerProperties[key];
                 }
                 foreach (string key in sourceObjects[i].Keys)
                 {

@@ -73,10 +73,9 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.IntegrationTasks
                 for (int j=0;j<DATASET_COLUMNS.Length;j++)
                 {
                     object value = sourceDataSet.getCell(DATASET_COLUMNS[j], i);
-                    // A null cell throws a NullReferenceException here before the type check runs.
-                    // Primitives are written in invariant culture, so 1.5 becomes "1.5" whatever
-                    // the locale.
-                    if (!(value is string || value.GetType().IsPrimitive))
+                    // A null cell fails the type check too. Primitives are written in invariant
+                    // culture, so 1.5 becomes "1.5" whatever the locale.
+                    if (value == null || !(value is string || value.GetType().IsPrimitive))
                         throw new Exception("Cell value in source dataset is not string, int, double or boolean in column \"" + DATASET_COLUMNS[j] + "\" and row " + i + ")");
                     values[i][j] = Convert.ToString(value, CultureInfo.InvariantCulture);
                 }

@@ -111,7 +111,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.IntegrationTasks
 				} // foreach
 				foreach (string key in headerProperties.Keys)
 				{
-					variables.Add(key, headerProperties[key]);
+					variables[key]=headerProperties[key];
 				} // foreach
 				foreach (string key in sourceObjects[i].Keys)
 				{

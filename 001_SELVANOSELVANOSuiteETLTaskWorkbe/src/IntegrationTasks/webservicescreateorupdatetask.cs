@@ -143,15 +143,15 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.IntegrationTasks
 				Dictionary<string, string> attributes=new Dictionary<string, string>();
 				Dictionary<string, string> setSeparatelyAttributes=new Dictionary<string, string>();
 				Dictionary<string, object> variables=new Dictionary<string, object>();
-				// Common parameters and header properties are added with Add, so a key present in
-				// both throws; row values are assigned by index and override either.
+				// A header property replaces a common parameter of the same name, and row values
+				// override either.
 				foreach (string key in commonParameters.Keys)
 				{
 					variables.Add(key, commonParameters[key]);
 				} // foreach
 				foreach (string key in headerProperties.Keys)
 				{
-					variables.Add(key, headerProperties[key]);
+					variables[key]=headerProperties[key];
 				} // foreach
 				foreach (string key in sourceObjects[i].Keys)
 				{
@@ -245,17 +245,17 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.IntegrationTasks
 						throw new Exception("Error occurred when setting attributes",e);
 					}
 
-					// An attribute's own options replace the current options and then stay in
-					// effect for the later separate attributes that have no options of their own.
+					// An attribute's own options replace setattributeoptions for that attribute only.
 					foreach (string attributeName in setSeparatelyAttributes.Keys)
 					{
+						string attributeOptions=setAttributeOptions;
 						if (attributeoptionsExpressions[attributeName]!=null)
 						{
-							setAttributeOptions=attributeoptionsExpressions[attributeName];
+							attributeOptions=attributeoptionsExpressions[attributeName];
 						}
 						try
 						{
-							context.getWebServicesClient().setAttribute(objectId, attributeName, setSeparatelyAttributes[attributeName], setAttributeOptions);
+							context.getWebServicesClient().setAttribute(objectId, attributeName, setSeparatelyAttributes[attributeName], attributeOptions);
 						}
 						catch (Exception e)
 						{
