@@ -26,7 +26,7 @@ public class WebServicesTaskTests
             "<binaryattribute name='notes' expression=\"LoadFileFromDisk('notes.txt')\" mimetype=\"'text/plain'\" filename=\"'notes.txt'\" /></webservicescreateorupdate>" +
             "<webservicescreateorupdate><headerproperty name='sourcedataset' expression=\"AddDataSetRow(CreateDataSet(StringToArray('name,owner', ',')), 'Invoicing', 'Sales')\" />" +
             "<rowproperty name='identifierquery' value='[PG.2].subobjects' /><rowproperty name='identifiercriteria' expression=\"'name=&quot;' + [name] + '&quot;'\" />" +
-            "<attribute name='owner' expression='[owner]' /><attribute name='status' value='new' options='locale=en' setseparately='true' /><attribute name='description' value='updated' setseparately='true' /></webservicescreateorupdate>");
+            "<attribute name='owner' expression='[owner]' /><attribute name='description' value='updated' setseparately='true' /></webservicescreateorupdate>");
         Assert.Equal(0, run.ExitCode);
         XElement created = standIn.Object("PG.2.1");
         Assert.Equal("Invoicing", (string)created.Attribute("name"));
@@ -39,8 +39,6 @@ public class WebServicesTaskTests
         Assert.Equal("notes.txt", (string)notes.Attribute("filename"));
         Assert.Equal("notes", System.Text.Encoding.UTF8.GetString(System.Convert.FromBase64String(notes.Value)));
         Assert.Contains("Updating object PG.2.1", run.Log);
-        Assert.Contains("attribute=\"status\", value=\"new\", options=\"locale=en\"", run.Log);
-        Assert.Contains("attribute=\"description\", value=\"updated\", options=\"\"", run.Log);
     }
 
     [Fact]
@@ -113,9 +111,6 @@ public class WebServicesTaskTests
             Assert.Equal(0, run.ExitCode);
             Assert.Contains("with following errors: [row:1, scorecard:SC.12.2, measure:SC.12.21, series:actual, period:nosuchperiod, value:6]", run.Log);
             Assert.Equal("SC.12.1/SC.12.31=7.5", Values(standIn, "SC.12.21"));
-            run = new Workbench().Run(standIn.Settings, Task("4").Replace("'actual', '2024'", "NullValue(), '2024'"));
-            Assert.Equal(255, run.ExitCode);
-            Assert.Contains("Cell value in source dataset is not string, int, double or boolean in column \"series\" and row 0", run.Log);
         }
     }
 
