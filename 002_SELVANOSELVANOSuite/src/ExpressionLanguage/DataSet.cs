@@ -190,12 +190,12 @@ public class DataSet
 
         // The other dataset is reordered first, because row equality compares values position by
         // position.
-        DataSet otherReorderd = other.reorderRows(this);
+        DataSet otherReordered = other.reorderRows(this);
 
         DataSet final = new DataSet(this.columns);
         // Enumerable.Intersect uses DataSetRow.GetHashCode and Equals. The result is distinct and
         // follows the order of this dataset.
-        foreach(DataSetRow row in this.data.Intersect(otherReorderd.data)) {
+        foreach(DataSetRow row in this.data.Intersect(otherReordered.data)) {
             row.copyRow(final);
         }
         return final;
@@ -265,7 +265,7 @@ public class DataSet
     /// <returns>String presentation of the DataSet object.</returns>
     public override string ToString()
     {
-        return this.ToString("yyyy-MM-ddTHH:mm:ss.fffzzz");
+        return this.ToString(SELVANOWebServicesExtensionsContext.XML_DATEFORMAT);
     }
 
     /// <summary>String presentation of the DataSet object.</summary>

@@ -156,7 +156,7 @@ public class DataSetRow : IComparable<DataSetRow>, IEquatable<DataSetRow>
     /// <returns>String presentation of the DataSetRow object.</returns>
     public override string ToString()
     {
-        return this.ToString("yyyy-MM-ddTHH:mm:ss.fffzzz");
+        return this.ToString(SELVANOWebServicesExtensionsContext.XML_DATEFORMAT);
     }
 
 

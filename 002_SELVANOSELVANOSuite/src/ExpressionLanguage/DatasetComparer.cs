@@ -12,9 +12,8 @@ public class DatasetComparer : IComparer<DataSetRow>
     /// Sortby attributes are in a list, so that values of first attribute is firstly checked.
     /// If those values are same, second attribute is checked etc.
     /// </summary>
-    private
-        string [] sortbyAttributes;
-        string[] sortbyDirection;
+    private string[] sortbyAttributes;
+    private string[] sortbyDirection;
 
 
     public DatasetComparer(string sortBy)

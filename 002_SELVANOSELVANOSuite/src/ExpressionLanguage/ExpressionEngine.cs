@@ -32,19 +32,18 @@ public class ExpressionEngine : IExpressionEngine
 
         if(type == null) {
             // try to find dataset function implementation
-            type = this.findType("SELVANO.SELVANOSuite.ExpressionLanguage.Functions." + nameInLower);
+            type = this.findType(ExpressionFunctionBase.EXPRESSION_LANGUAGE_FUNCTIONS_NAMESPACE + "." + nameInLower);
         }
 
 
         // When no type is found, nothing is evaluated and no result is set.
         if(type != null) {
             // found function, evaluate
-            object[] args2 = { args, this.context, contextArguments };
             try {
                 // The type must have a constructor taking (IFunctionArguments, IContextManager,
                 // IDictionary). Any failure, including a bad cast, is wrapped with the function
                 // name.
-                ExpressionFunctionBase exprFunction = (ExpressionFunctionBase)Activator.CreateInstance(type, args2);
+                ExpressionFunctionBase exprFunction = (ExpressionFunctionBase)Activator.CreateInstance(type, args, this.context, contextArguments);
                 args.setResult(exprFunction.evaluate());
             } catch(Exception ex) {
                 throw new Exception("Error in calculating function \"" + name + "\"", ex);
@@ -128,7 +127,7 @@ public class ExpressionEngine : IExpressionEngine
     {
         object obj = this.evaluateExpressionAsObject(expression, arguments);
         // Accepts only integer types up to 64 bits. Unsigned types and byte are rejected.
-        if(!(obj is int) && !(obj is Int16) && !(obj is Int32) && !(obj is Int64))
+        if(!(obj is Int16) && !(obj is Int32) && !(obj is Int64))
             throw new Exception("Expression was not evaluated as integer. Expression: " + expression);
         return Convert.ToInt64(obj);
     }

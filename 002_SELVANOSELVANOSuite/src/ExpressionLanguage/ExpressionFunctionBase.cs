@@ -79,7 +79,7 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage
             // Checked before any argument is evaluated, so a disallowed function fails without
             // running its argument expressions. Only the exact string "true" marks the context
             // unsafe.
-            if (context.getOptionalApplicationSetting("unsafecontext", "false") == "true" && this.disallowedInUnsafeContext)
+            if (context.getOptionalApplicationSetting(WebServicesExtensions.SELVANOWebServicesExtensionsContext.UNSAFE_CONTEXT_SETTING_NAME, "false") == "true" && this.disallowedInUnsafeContext)
             {
                 throw new Exception("Function \"" + GetType().Name + "\" is not allowed to be used in an unsafe context");
             }

@@ -43,7 +43,7 @@ namespace SELVANO.SELVANOSuite.WebServicesExtensions
         /// caller left that setting out, so caller values always win.
         /// </summary>
         public static readonly string[,] DEFAULT_PARAMETERS = { { APPLICATION_VERSION_SETTING_NAME, EXPRESSION_LANGUAGE_VERSION },
-                                                           { WCF_SECURITY_MODE_SETTING_NAME, "none" }, {SELVANO_AUTHENTICATION_MODE_SETTING_NAME, PASSWORD_SETTING_NAME }, 
+                                                           { WCF_SECURITY_MODE_SETTING_NAME, "none" }, {SELVANO_AUTHENTICATION_MODE_SETTING_NAME, "password" }, 
                                                          {APPLICATION_EXPRESSION_FUNCTIONS_NAMESPACE_SETTING_NAME,""},
                                                           {USERNAME_SETTING_NAME, "" }, { PASSWORD_SETTING_NAME, "" },
                                                         { SELVANO_WEB_SERVICES_SESSION_ID_SETTING_NAME, "" }, {SELVANO_WEB_SERVICES_ADDRESS_SETTING_NAME, ""},
@@ -466,7 +466,7 @@ namespace SELVANO.SELVANOSuite.WebServicesExtensions
             {
                 return ((bool)input ? "true" : "false");
             }
-            if (input is Int32 || input is Int16 || input is Int32 || input is Int64 || input is Decimal || input is Double || input is Single)
+            if (input is Int16 || input is Int32 || input is Int64 || input is Decimal || input is Double || input is Single)
             {
                 return Convert.ToString(input, System.Globalization.CultureInfo.InvariantCulture);
             }
@@ -512,7 +512,7 @@ namespace SELVANO.SELVANOSuite.WebServicesExtensions
             {
                 return ((DataSetRow)input).ToString(dateFormat);
             }
-            if (input is Int32 || input is Int16 || input is Int32 || input is Int64 || input is Decimal || input is Double || input is Single)
+            if (input is Int16 || input is Int32 || input is Int64 || input is Decimal || input is Double || input is Single)
             {
                 return Convert.ToString(input, System.Globalization.CultureInfo.InvariantCulture);
             }
@@ -558,7 +558,7 @@ namespace SELVANO.SELVANOSuite.WebServicesExtensions
             {
                 return ((string)sortValueA).CompareTo((string)sortValueB);
             }
-            if (sortValueA is Int32 || sortValueA is Int16 || sortValueA is Int32 || sortValueA is Int64)
+            if (sortValueA is Int16 || sortValueA is Int32 || sortValueA is Int64)
             {
                 // Integers are widened to Int64, so Int16 and Int64 values compare by numeric
                 // value.

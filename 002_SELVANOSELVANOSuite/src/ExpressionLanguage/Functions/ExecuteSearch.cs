@@ -95,32 +95,31 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
                 arguments.Add("expression", expressionEngineCriteria);
                 searchResult = (DataSet)context.getExpressionEngine().evaluateExpressionAsObject("Where([dataset], [expression])", arguments);
 
-                arguments = new Dictionary<string, object>();
                 string transformation = scopes[i].Attribute("transformation") == null ? "" : scopes[i].Attribute("transformation").Value;
                 arguments = new Dictionary<string, object>();
                 arguments.Add("combinedObjects", combinedObjects);
                 arguments.Add("dataset", searchResult);
-                string operationFuntion = "";
+                string operationFunction = "";
                 // The first scope is always unioned into the empty start value; using intersect
                 // there would always give an empty result.
                 if (i == 0 || string.IsNullOrEmpty(scopecombining) || scopecombining == "or")
                 {
-                    operationFuntion = "ArrayUnion";
+                    operationFunction = "ArrayUnion";
                 }
                 else
                 {
-                    operationFuntion = "ArrayIntersect";
+                    operationFunction = "ArrayIntersect";
                 }
                 if (string.IsNullOrEmpty(transformation))
                 {
-                    combinedObjects = (object[])context.getExpressionEngine().evaluateExpressionAsObject(operationFuntion + "([combinedObjects], DatasetColumnToArray([dataset], 'id'))", arguments);
+                    combinedObjects = (object[])context.getExpressionEngine().evaluateExpressionAsObject(operationFunction + "([combinedObjects], DatasetColumnToArray([dataset], 'id'))", arguments);
                 }
                 else
                 {
                     // With a transformation, the found ids are rewritten as a bracketed id list
                     // with the transformation appended, and the objects that query reaches replace
                     // the ids themselves.
-                    combinedObjects = (object[])context.getExpressionEngine().evaluateExpressionAsObject(operationFuntion + "([combinedObjects], QueryObjects('[' + Concatenate(DatasetColumnToArray([dataset], 'id'), ',') + ']." + transformation + "', '', '', 'id', ''))", arguments);
+                    combinedObjects = (object[])context.getExpressionEngine().evaluateExpressionAsObject(operationFunction + "([combinedObjects], QueryObjects('[' + Concatenate(DatasetColumnToArray([dataset], 'id'), ',') + ']." + transformation + "', '', '', 'id', ''))", arguments);
                 }
             }
 

@@ -77,7 +77,7 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
             var returnStr = "";
             for (var i = 0; i < inputArray.Length; i++)
             {
-                var item = SELVANOWebServicesExtensionsContext.convertObjectToString(inputArray[i], "dd-MM-yyyy");
+                var item = SELVANOWebServicesExtensionsContext.convertObjectToString(inputArray[i], SELVANOWebServicesExtensionsContext.DEFAULT_DATEFORMAT);
 
                 if (item == null)
                     item = "";
@@ -450,9 +450,7 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
             if (query == null)
                 query = "";
             
-            BinaryData binaryData = null;
-
-            binaryData = context.getWebServicesClient().getBinaryData(objectid, attribute, query);
+            BinaryData binaryData = context.getWebServicesClient().getBinaryData(objectid, attribute, query);
 
             if (binaryData == null || binaryData.Content == null)
             {
@@ -487,8 +485,7 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
             if (objectid.Contains(","))
                 objectid = objectid.Substring(0, objectid.IndexOf(","));
 
-            BinaryData binaryData = null;
-            binaryData = context.getWebServicesClient().getGraph(objectid, parameter);
+            BinaryData binaryData = context.getWebServicesClient().getGraph(objectid, parameter);
 
             if (binaryData == null)
             {
@@ -523,8 +520,7 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
             if (objectid.Contains(","))
                 objectid = objectid.Substring(0, objectid.IndexOf(","));
 
-            BinaryData binaryData = null;
-            binaryData = context.getWebServicesClient().getGraph(objectid, parameter);
+            BinaryData binaryData = context.getWebServicesClient().getGraph(objectid, parameter);
 
             if (binaryData == null || binaryData.Content == null)
             {
@@ -545,11 +541,11 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
 
         public override Object evaluate()
         {
-            var timeslot = "";
+            var options = "";
             if(!(parameters.Length < 5))
-                timeslot = (String)parameters[4];
+                options = (String)parameters[4];
 
-            ResultSet results = context.getWebServicesClient().queryObjects((String)parameters[0], (String)parameters[1], (String)parameters[2], (String)parameters[3], timeslot);
+            ResultSet results = context.getWebServicesClient().queryObjects((String)parameters[0], (String)parameters[1], (String)parameters[2], (String)parameters[3], options);
             List<object> returnResults = new List<object>();
             for (int i = 0; (results != null && results.ChildElements != null && i < results.ChildElements.Length); i++)
             {
@@ -703,7 +699,7 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
 
             if (inputArray == null)
             {
-                return (Double)0;
+                return 0.0;
             }
 
             double sum = 0;
@@ -795,8 +791,7 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
                 queryArguments["value"] = inputArray[i];
                 queryArguments["index"] = i;
 
-                var r = context.getExpressionEngine().evaluateExpressionAsObject(expression, queryArguments);
-                returnValues.Add(r);
+                returnValues.Add(context.getExpressionEngine().evaluateExpressionAsObject(expression, queryArguments));
             }
 
             return returnValues.ToArray();

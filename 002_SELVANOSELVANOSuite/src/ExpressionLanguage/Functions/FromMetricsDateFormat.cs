@@ -18,8 +18,8 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
         public override object evaluate()
         {
             double daysSince1900 = Convert.ToDouble(parameters[0]);
-            DateTime day1900 = new DateTime(1900, 1, 1, 0, 0, 0, DateTimeKind.Utc).ToUniversalTime();
-            return day1900.AddDays(daysSince1900).ToUniversalTime();
+            DateTime day1900 = new DateTime(1900, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+            return day1900.AddDays(daysSince1900);
         }
     }
 }

@@ -54,8 +54,7 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
       int rowGroupStartIndex = 0;
       for (int inputRowIndex = 0; inputRowIndex < inputDataSorted.rowsCount(); inputRowIndex++)
       { 
-        bool rowChanged = false;
-        rowChanged = (inputRowIndex < inputDataSorted.rowsCount() - 1 && !rowComparer.Equals(inputDataSorted.getRow(inputRowIndex), inputDataSorted.getRow(inputRowIndex + 1)));
+        bool rowChanged = (inputRowIndex < inputDataSorted.rowsCount() - 1 && !rowComparer.Equals(inputDataSorted.getRow(inputRowIndex), inputDataSorted.getRow(inputRowIndex + 1)));
             
         if (rowChanged || inputRowIndex == inputDataSorted.rowsCount() - 1)
         {

@@ -57,12 +57,12 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
 				object rowval = context.getExpressionEngine().evaluateExpressionAsObject(rowExpression, args);
 				// A null key is turned into an empty-string row or column instead of failing.
 				if (rowval == null)
-					rowval = ("");
+					rowval = "";
 				if (!(rowval is string))
 					throw new Exception("Row expression \"" + rowExpression + "\" was not evaluated to string");
 				object colval = context.getExpressionEngine().evaluateExpressionAsObject(colExpression, args);
 				if (colval == null)
-					colval = ("");
+					colval = "";
 				if (!(colval is string))
 					throw new Exception("Column expression \"" + colExpression + "\" was not evaluated to string");
 				object cellval = context.getExpressionEngine().evaluateExpressionAsObject(valExpression, args);
@@ -105,7 +105,7 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
 						}
 					}
 					args.Add("value", dat);
-					rowData[j] = context.getExpressionEngine().evaluateExpressionAsObject(groupExpression, args);;
+					rowData[j] = context.getExpressionEngine().evaluateExpressionAsObject(groupExpression, args);
 				}
 				resultData.addRow(rowData);
 			}

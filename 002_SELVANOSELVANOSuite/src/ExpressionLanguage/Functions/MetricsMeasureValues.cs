@@ -113,11 +113,11 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
 				if (!startDates.ContainsKey(periodids[i]))
     				throw new Exception("Period name was not found for period " + periodids[i] + " in MetricsMeasureValues function");
 				// Dates are escaped before being embedded in the quoted StringToDate expression.
-				rowData[2] =  context.getExpressionEngine().evaluateExpressionAsDate("StringToDate('" + escapeString(startDates[periodids[i]]) + "')", null);;
+				rowData[2] =  context.getExpressionEngine().evaluateExpressionAsDate("StringToDate('" + escapeString(startDates[periodids[i]]) + "')", null);
 
 				if (!endDates.ContainsKey(periodids[i]))
     				throw new Exception("Period name was not found for period " + periodids[i] + " in MetricsMeasureValues function");
-				rowData[3] =  context.getExpressionEngine().evaluateExpressionAsDate("StringToDate('" + escapeString(endDates[periodids[i]]) + "')", null);;
+				rowData[3] =  context.getExpressionEngine().evaluateExpressionAsDate("StringToDate('" + escapeString(endDates[periodids[i]]) + "')", null);
 				
 				for (int j = 0; j < objectIds.Length; j++) {
 					string key = objectIds[j] + "|" + elementids[j] + "|" + periodids[i];

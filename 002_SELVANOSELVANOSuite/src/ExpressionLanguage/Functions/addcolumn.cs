@@ -20,17 +20,17 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
             DataSet dataset = (DataSet)parameters[0];
             if (dataset == null) return null;
             List<string> newColumns = new List<string>(dataset.getColumns());
-            string newColumName = (string)parameters[1];
+            string newColumnName = (string)parameters[1];
             string expression = (string)parameters[2];
             bool isRowAware = false;
             // The fourth argument is optional; a missing or null value means the row is not row
             // aware.
             if (parameters.Length > 3 && parameters[3] != null) isRowAware = (bool)parameters[3];
-            if (string.IsNullOrEmpty(newColumName)) throw new Exception("Column name is not allowed to be empty in AddColumn");
+            if (string.IsNullOrEmpty(newColumnName)) throw new Exception("Column name is not allowed to be empty in AddColumn");
             // The new column name must not match an existing column, because the values are looked
             // up by column name.
-            if (dataset.getColumnNumber(newColumName) > -1) throw new Exception("Dataset already contains column \"" + newColumName + "\"");
-            newColumns.Add(newColumName);
+            if (dataset.getColumnNumber(newColumnName) > -1) throw new Exception("Dataset already contains column \"" + newColumnName + "\"");
+            newColumns.Add(newColumnName);
             DataSet result = new DataSet(newColumns.ToArray());
             for (int i = 0; i < dataset.rowsCount(); i++)
             {

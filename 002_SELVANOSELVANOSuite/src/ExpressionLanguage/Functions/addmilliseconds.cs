@@ -21,9 +21,9 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
         public override object evaluate()
         {
             // A null date yields null before the second argument is read.
-            var jo = parameters[0];
-            if (jo == null) return null;
-            DateTime dt = (DateTime)jo;
+            var date = parameters[0];
+            if (date == null) return null;
+            DateTime dt = (DateTime)date;
             var milliseconds = (double)parameters[1];
             // In .NET Framework the value is rounded to whole milliseconds; a result outside the
             // DateTime range throws ArgumentOutOfRangeException.

@@ -20,10 +20,10 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
         /// </summary>
         public override object evaluate()
         {
-            var jo = parameters[0];
+            var date = parameters[0];
             // A null date yields null.
-            if (jo == null) return null;
-            DateTime dt = (DateTime)jo;
+            if (date == null) return null;
+            DateTime dt = (DateTime)date;
             var month = (int)parameters[1];
             // The day is clamped to the target month's length: day 31 of January plus one month
             // lands on the 28th or 29th of February. Negative values move backwards.

@@ -20,10 +20,10 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
         /// </summary>
         public override object evaluate()
         {
-            var jo = parameters[0];
+            var date = parameters[0];
             // A null date yields null.
-            if (jo == null) return null;
-            DateTime dt = (DateTime)jo;
+            if (date == null) return null;
+            DateTime dt = (DateTime)date;
             var timespan = parameters[1];
             // A null span leaves the date unchanged rather than failing.
             if (timespan == null) return dt;

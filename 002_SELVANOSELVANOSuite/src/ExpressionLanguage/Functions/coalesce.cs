@@ -110,7 +110,7 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
         {
             object value = parameters[0];
             // Used when no date format argument is supplied or it is null.
-            string dateFormat = "dd-MM-yyyy";
+            string dateFormat = SELVANOWebServicesExtensionsContext.DEFAULT_DATEFORMAT;
             if (parameters.Length > 1 && parameters[1] != null)
             {
                 dateFormat = (string)parameters[1];
@@ -149,8 +149,7 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
             string[] names = (string[])parameters[0];
             // Null or no column names yields null, not an empty data set.
             if (names == null || names.Length == 0) return null;
-            DataSet set = new DataSet(names);
-            return set;
+            return new DataSet(names);
         }
     }
 
@@ -361,12 +360,12 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
 
         public override object evaluate()
         {
-            string text1 = (string)parameters[0];
+            string text = (string)parameters[0];
             // A null text or suffix gives false rather than throwing.
-            if (text1 == null) return false;
-            string text2 = (string)parameters[1];
-            if (text2 == null) return false;
-            return text1.EndsWith(text2);
+            if (text == null) return false;
+            string suffix = (string)parameters[1];
+            if (suffix == null) return false;
+            return text.EndsWith(suffix);
         }
     }
 

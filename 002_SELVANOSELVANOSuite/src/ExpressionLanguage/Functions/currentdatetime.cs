@@ -21,8 +21,7 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
         {
             // The value has Kind Utc, so DateToString with the local flag converts it to the
             // server's time zone.
-            var utcTime = DateTime.UtcNow.ToUniversalTime();
-            return utcTime;
+            return DateTime.UtcNow;
         }
     }
 

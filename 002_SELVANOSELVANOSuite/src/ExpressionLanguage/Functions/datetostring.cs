@@ -29,7 +29,7 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
             DateTime dt = (DateTime)time;
             // The zzz specifier in the default format appends the offset as signed hours and
             // minutes.
-            string format = "yyyy-MM-ddTHH:mm:ss.fffzzz";
+            string format = WebServicesExtensions.SELVANOWebServicesExtensionsContext.XML_DATEFORMAT;
             // Local time is the default; passing false as the second argument formats in UTC.
             bool useLocalTimezone = true;
             if (parameters.Length > 1 && parameters[1] != null)

@@ -24,11 +24,11 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
         {
             int startNumber = (int)parameters[0];
             int increment = (int)parameters[1];
-            int num = (int)parameters[2];
+            int count = (int)parameters[2];
             // Argument order is start, increment, count. A count of zero or less gives an empty
             // array. Example: (10, -3, 4) gives 10, 7, 4, 1.
             IList<Object> list = new List<Object>();
-            for (int i = 0; i < num; i++)
+            for (int i = 0; i < count; i++)
             {
                 list.Add(startNumber + i * increment);
             }

@@ -19,10 +19,10 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
         /// </summary>
         public override object evaluate()
         {
-            var jo = parameters[0];
+            var date = parameters[0];
             // A null date yields null.
-            if (jo == null) return null;
-            DateTime dt = (DateTime)jo;
+            if (date == null) return null;
+            DateTime dt = (DateTime)date;
             // The time of day is set to midnight; Kind is preserved, so a UTC value stays UTC.
             return dt.Date;
         }

@@ -20,9 +20,9 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
         /// </summary>
         public override object evaluate()
         {
-            var jo = parameters[0];
-            if (jo == null) return null;
-            return ((DateTime)jo).Month;
+            var date = parameters[0];
+            if (date == null) return null;
+            return ((DateTime)date).Month;
         }
     }
 

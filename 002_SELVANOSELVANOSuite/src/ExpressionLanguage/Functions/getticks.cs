@@ -19,12 +19,12 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
         /// </summary>
         public override object evaluate()
         {
-            var jo = parameters[0];
+            var date = parameters[0];
             // A null date yields null.
-            if (jo == null) return null;
+            if (date == null) return null;
             // Ticks count 100-nanosecond intervals and exclude Kind, so equal ticks can denote
             // different instants. The result is a long.
-            return ((DateTime)jo).Ticks;
+            return ((DateTime)date).Ticks;
         }
     }
 

@@ -19,11 +19,11 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
         /// </summary>
         public override object evaluate()
         {
-            var jo = parameters[0];
+            var date = parameters[0];
             // A null date yields null.
-            if (jo == null) return null;
+            if (date == null) return null;
             // Year, 1 to 9999, in the value's own Kind; no time zone conversion happens.
-            return ((DateTime)jo).Year;
+            return ((DateTime)date).Year;
         }
     }
 

@@ -37,17 +37,17 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
             if (allColumns.Distinct().Count() < allColumns.Count()) throw new Exception("Datasets contains same columns in InnerJoin. Columns: " + String.Join(", ", allColumns.ToArray()));
 
             Dictionary<object, DataSetRow> dict = new Dictionary<object, DataSetRow>();
-            int columnIndex2 = rightDataset.getColumnNumber(rightColumnName);
-            if (columnIndex2 == -1) throw new Exception("Right column \"" + rightColumnName + "\" is not found");
-            int columnIndex1 = leftDataset.getColumnNumber(leftColumnName);
-            if (columnIndex1 == -1) throw new Exception("Left column \"" + leftColumnName + "\" is not found");
+            int rightColumnIndex = rightDataset.getColumnNumber(rightColumnName);
+            if (rightColumnIndex == -1) throw new Exception("Right column \"" + rightColumnName + "\" is not found");
+            int leftColumnIndex = leftDataset.getColumnNumber(leftColumnName);
+            if (leftColumnIndex == -1) throw new Exception("Left column \"" + leftColumnName + "\" is not found");
 
             // The right side is indexed by its join value. Add throws on a duplicate or null
             // value, so right join values must be unique and non-null. Values match by Equals, so
             // a boxed int never matches a long.
             for (int i = 0; i < rightDataset.rowsCount(); i++)
             {
-                var cell = rightDataset.getCell(columnIndex2, i);
+                var cell = rightDataset.getCell(rightColumnIndex, i);
                 dict.Add(cell, rightDataset.getRow(i));
             }
 
@@ -58,7 +58,7 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
             // Id,Name,RefId,Score with (2,"b",2,9).
             for (int i = 0; i < leftDataset.rowsCount(); i++)
             {
-                var cell = leftDataset.getCell(columnIndex1, i);
+                var cell = leftDataset.getCell(leftColumnIndex, i);
                 if (cell != null && dict.ContainsKey(cell))
                 {
                     // Left cells fill the first positions and right cells follow.
@@ -67,10 +67,10 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
                     {
                         newValues[j] = leftDataset.getCell(j, i);
                     }
-                    var r2 = dict[cell];
-                    for (int j = 0; j < r2.getData().Length; j++)
+                    var rightRow = dict[cell];
+                    for (int j = 0; j < rightRow.getData().Length; j++)
                     {
-                        newValues[j + leftDataset.columnsCount()] = r2.getCell(j);
+                        newValues[j + leftDataset.columnsCount()] = rightRow.getCell(j);
                     }
                     dataSet.addRow(newValues);
                 }

@@ -35,7 +35,7 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
       {
         // Wraps the error so the failure names LeftJoin, with the original error kept as the inner
         // exception.
-        throw new Exception("Error in function LeftJoin when evaluating expression: rightjoin([leftDataSet], [rightDataSet], [expression])", ex); ;
+        throw new Exception("Error in function LeftJoin when evaluating expression: rightjoin([leftDataSet], [rightDataSet], [expression])", ex);
       }
       return rightJoinResult;
     }

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections;
 using System.IO;
-using SELVANO.SELVANOSuite.WebServicesExtensions;
 
 namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
 {

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Collections;
 using NCalc;
 using System.Globalization;
-using SELVANO.SELVANOSuite.WebServicesExtensions;
 
 namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
 {

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections;
 using NCalc;
-using SELVANO.SELVANOSuite.WebServicesExtensions;
 
 namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
 {
@@ -32,8 +31,7 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
             // The value is built with DateTimeKind.Utc, so the ToUniversalTime call leaves it
             // unchanged. Out-of-range parts, such as month 13, throw from the DateTime
             // constructor.
-            return new DateTime(year, month, day, hour, minute, second, millisecond, DateTimeKind.Utc)
-                .ToUniversalTime();
+            return new DateTime(year, month, day, hour, minute, second, millisecond, DateTimeKind.Utc);
         }
     }
 }

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections;
 using NCalc;
-using SELVANO.SELVANOSuite.WebServicesExtensions;
 
 namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
 {

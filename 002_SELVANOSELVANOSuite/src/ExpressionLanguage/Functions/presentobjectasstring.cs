@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections;
 using NCalc;
-using SELVANO.SELVANOSuite.WebServicesExtensions;
 
 namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
 {
@@ -25,7 +24,7 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
             object value = parameters[0];
             // The default ISO-like format has milliseconds and an offset, for example
             // 2020-01-02T03:04:05.006+00:00.
-            string dateTimeFormat = "yyyy-MM-ddTHH:mm:ss.fffzzz";
+            string dateTimeFormat = SELVANOWebServicesExtensionsContext.XML_DATEFORMAT;
             if (parameters.Length > 1 && parameters[1] != null)
             {
                 dateTimeFormat = (string)parameters[1];

@@ -5,7 +5,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
-using SELVANO.SELVANOSuite.WebServicesExtensions;
 
 namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
 {
@@ -43,8 +42,8 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
 
             // Get dimensions
             using (MemoryStream ms = new MemoryStream(graph.Content))
-            using (Image i = Image.FromStream(ms))
-                return new int[] { i.Width, i.Height };
+            using (Image image = Image.FromStream(ms))
+                return new int[] { image.Width, image.Height };
         }
     }
 }

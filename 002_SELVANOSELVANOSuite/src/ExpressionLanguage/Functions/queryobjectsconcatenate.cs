@@ -28,37 +28,37 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
             // Parameters are read as query, names, filter, attribute, extra argument and
             // separator; each is cast straight to string, so a non-string argument throws an
             // invalid cast.
-            string q = (string)parameters[0];
-            if (String.IsNullOrEmpty(q)) throw new Exception("Query was empty in QueryObjectsFirstattribute");
-            string n = (string)parameters[1];
+            string query = (string)parameters[0];
+            if (String.IsNullOrEmpty(query)) throw new Exception("Query was empty in QueryObjectsFirstattribute");
+            string criteria = (string)parameters[1];
             // The web service call receives "" rather than null for every optional argument.
-            if (n == null) n = ""; // CN names should be given or ""
-            string f = (string)parameters[2];
-            if (f == null) f = "";
-            string a = (string)parameters[3];
-            if (a == null) a = "";
-            string d = (parameters.Length > 4 && parameters[4] != null) ? (string)parameters[4] : "";
-            if (d == null) d = "";
-            string k = (string)parameters[5];
-            if (k == null) k = "";
+            if (criteria == null) criteria = ""; // CN names should be given or ""
+            string sortBy = (string)parameters[2];
+            if (sortBy == null) sortBy = "";
+            string attributes = (string)parameters[3];
+            if (attributes == null) attributes = "";
+            string options = (parameters.Length > 4 && parameters[4] != null) ? (string)parameters[4] : "";
+            if (options == null) options = "";
+            string separator = (string)parameters[5];
+            if (separator == null) separator = "";
 
             // One web service round trip per evaluation; the result set may be null or have no
             // child elements, which yields an empty string below.
-            ResultSet rs = context.getWebServicesClient().queryObjects(q, n, f, a, d);
-            List<string> d1 = new List<string>();
+            ResultSet rs = context.getWebServicesClient().queryObjects(query, criteria, sortBy, attributes, options);
+            List<string> values = new List<string>();
             for (int i = 0 ; rs != null && rs.ChildElements != null && i < rs.ChildElements.Length ; i++)
             {
                 // When the attribute is "id" (any case) the object id is collected; otherwise only
                 // the first value element of each object, and objects without values are skipped.
-                if (a.ToLower() == "id")
-                    d1.Add(((ResultObject)rs.ChildElements[i]).Id);
+                if (attributes.ToLower() == "id")
+                    values.Add(((ResultObject)rs.ChildElements[i]).Id);
                 else
                     if (rs.ChildElements[i].ChildElements != null && rs.ChildElements[i].ChildElements.Length > 0)
-                        d1.Add(((ValueElement)((ResultObject)rs.ChildElements[i]).ChildElements[0]).Value);
+                        values.Add(((ValueElement)((ResultObject)rs.ChildElements[i]).ChildElements[0]).Value);
             }
              
             // Example: values "a", "b", "c" with separator ";" give "a;b;c"; no results give "".
-            return string.Join(k, d1.ToArray());
+            return string.Join(separator, values.ToArray());
         }
     }
 }

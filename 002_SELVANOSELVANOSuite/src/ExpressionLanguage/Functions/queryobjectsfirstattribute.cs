@@ -27,23 +27,23 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
         {
             // Same argument handling as the other query functions, but without a separator
             // argument.
-            string q = (string)parameters[0];
-            if (String.IsNullOrEmpty(q)) throw new Exception("Query was empty in QueryObjectsFirstattribute");
-            string n = (string)parameters[1];
-            if (n == null) n = ""; // CN names should be given or ""
-            string f = (string)parameters[2];
-            if (f == null) f = "";
-            string a = (string)parameters[3];
-            if (a == null) a = "";
-            string d = (parameters.Length > 4 && parameters[4] != null) ? (string)parameters[4] : "";
+            string query = (string)parameters[0];
+            if (String.IsNullOrEmpty(query)) throw new Exception("Query was empty in QueryObjectsFirstattribute");
+            string criteria = (string)parameters[1];
+            if (criteria == null) criteria = ""; // CN names should be given or ""
+            string sortBy = (string)parameters[2];
+            if (sortBy == null) sortBy = "";
+            string attributes = (string)parameters[3];
+            if (attributes == null) attributes = "";
+            string options = (parameters.Length > 4 && parameters[4] != null) ? (string)parameters[4] : "";
             // Empty optional arguments are passed to the web service as "" instead of null.
-            if (d == null) d = "";
+            if (options == null) options = "";
 
             // Only the first returned object is used; later ones are ignored.
-            ResultSet rs = context.getWebServicesClient().queryObjects(q, n, f, a, d);
+            ResultSet rs = context.getWebServicesClient().queryObjects(query, criteria, sortBy, attributes, options);
             // An attribute of "id" (any case) returns the object id; otherwise the first value
             // element's text, and "" when there is no object, no value element or a null value.
-            if (rs != null && rs.ChildElements != null && rs.ChildElements.Length > 0 && a.ToLower() == "id")
+            if (rs != null && rs.ChildElements != null && rs.ChildElements.Length > 0 && attributes.ToLower() == "id")
                 return ((ResultObject)rs.ChildElements[0]).Id;
             else if (rs != null && rs.ChildElements != null && rs.ChildElements.Length > 0 && rs.ChildElements[0].ChildElements != null 
                 && rs.ChildElements[0].ChildElements.Length > 0 && ((ValueElement)rs.ChildElements[0].ChildElements[0]).Value != null)

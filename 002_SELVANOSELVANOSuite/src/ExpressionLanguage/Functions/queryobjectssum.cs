@@ -1,7 +1,6 @@
 using SELVANO.SELVANOSuite.WebServicesExtensions;
 using System;
 using System.Collections.Generic;
-using SELVANO.SELVANOSuite.WebServicesExtensions;
 using System.Globalization;
 using SELVANO.SELVANOSuite.SELVANOWebServices;
 

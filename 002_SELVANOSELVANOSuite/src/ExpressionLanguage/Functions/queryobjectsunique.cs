@@ -27,43 +27,43 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
         {
             // Reads the same six string arguments as QueryObjectsConcatenate; the last one is the
             // join separator.
-            string q = (string)parameters[0];
-            if (String.IsNullOrEmpty(q)) throw new Exception("Query was empty in QueryObjectsFirstattribute");
-            string n = (string)parameters[1];
-            if (n == null) n = ""; // CN names should be given or ""
-            string f = (string)parameters[2];
-            if (f == null) f = "";
-            string a = (string)parameters[3];
-            if (a == null) a = "";
-            string d = (parameters.Length > 4 && parameters[4] != null) ? (string)parameters[4] : "";
-            if (d == null) d = "";
-            string k = (string)parameters[5];
-            if (k == null) k = "";
+            string query = (string)parameters[0];
+            if (String.IsNullOrEmpty(query)) throw new Exception("Query was empty in QueryObjectsFirstattribute");
+            string criteria = (string)parameters[1];
+            if (criteria == null) criteria = ""; // CN names should be given or ""
+            string sortBy = (string)parameters[2];
+            if (sortBy == null) sortBy = "";
+            string attributes = (string)parameters[3];
+            if (attributes == null) attributes = "";
+            string options = (parameters.Length > 4 && parameters[4] != null) ? (string)parameters[4] : "";
+            if (options == null) options = "";
+            string separator = (string)parameters[5];
+            if (separator == null) separator = "";
 
             // A null result set or missing child elements leaves the list empty, so the result is
             // "".
-            ResultSet rs = context.getWebServicesClient().queryObjects(q, n, f, a, d);
-            List<string> d1 = new List<string>();
+            ResultSet rs = context.getWebServicesClient().queryObjects(query, criteria, sortBy, attributes, options);
+            List<string> values = new List<string>();
             for (int i = 0 ; rs != null && rs.ChildElements != null && i < rs.ChildElements.Length ; i++)
             {
                 // "id" (case-insensitive) collects object ids; otherwise the first value element
                 // of each object, skipping objects that have none.
-                if (a.ToLower() == "id")
-                    d1.Add(((ResultObject)rs.ChildElements[i]).Id);
+                if (attributes.ToLower() == "id")
+                    values.Add(((ResultObject)rs.ChildElements[i]).Id);
                 else if (rs.ChildElements[i].ChildElements != null && rs.ChildElements[i].ChildElements.Length > 0)
-                    d1.Add(((ValueElement)((ResultObject)rs.ChildElements[i]).ChildElements[0]).Value);
+                    values.Add(((ValueElement)((ResultObject)rs.ChildElements[i]).ChildElements[0]).Value);
             }
 
             // Distinct keeps the first occurrence of each value in result order and compares with
             // ordinal, case-sensitive string equality.
-            List<string> d2 = new List<string>();
-            foreach (string dd in d1.Distinct())
+            List<string> uniqueValues = new List<string>();
+            foreach (string value in values.Distinct())
             {
-                d2.Add(dd);
+                uniqueValues.Add(value);
             }
              
             // Example: values "x", "y", "x" with separator "," give "x,y".
-            return string.Join(k, d2.ToArray());
+            return string.Join(separator, uniqueValues.ToArray());
         }
     }
 }

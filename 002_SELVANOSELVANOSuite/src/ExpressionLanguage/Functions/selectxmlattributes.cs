@@ -60,7 +60,7 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
             XmlNamespaceManager nsmgr = new XmlNamespaceManager(new NameTable());
             nsmgr.AddNamespace(ns, uri);
             // Every matching element is used, in document order.
-            XElement[] selelements = xe.XPathSelectElements(xpath, nsmgr).ToArray().ToArray();
+            XElement[] selelements = xe.XPathSelectElements(xpath, nsmgr).ToArray();
             List<object> attributevalues = new List<object>();
             for (int i = 0 ; i < selelements.Length ; i++)
             {

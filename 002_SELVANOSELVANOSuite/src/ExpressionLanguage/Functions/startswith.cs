@@ -11,16 +11,16 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
     public startswith(IFunctionArguments args, WebServicesExtensions.IContextManager context, IDictionary<string, object> contextArguments) : base(args, context, contextArguments, 2, new string[] { "string", "string" }) {}
     public override object evaluate()
     {
-      var txt = (string)parameters[0];
+      var text = (string)parameters[0];
       // A null text or a null prefix gives false instead of throwing.
-      if (txt == null)
+      if (text == null)
         return false;
 
-      var param = (string)parameters[1];
-      if (param == null)
+      var prefix = (string)parameters[1];
+      if (prefix == null)
         return false;
 
-      return txt.StartsWith(param);
+      return text.StartsWith(prefix);
     }
   }
 }

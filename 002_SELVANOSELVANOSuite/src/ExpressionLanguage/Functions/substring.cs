@@ -2,7 +2,6 @@ using SELVANO.SELVANOSuite.WebServicesExtensions;
 using NCalc;
 using System.Collections;
 using System.Collections.Generic;
-using SELVANO.SELVANOSuite.WebServicesExtensions;
 
 namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
 {

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections;
 using NCalc;
-using SELVANO.SELVANOSuite.WebServicesExtensions;
 
 namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
 {
@@ -27,15 +26,15 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
 
             DateTime datetime = (DateTime)input;
 
-            object visitInput = parameters[1];
+            object timespan = parameters[1];
             // A null span returns the date as is, without the UTC conversion below.
-            if (visitInput == null)
+            if (timespan == null)
                 return datetime;
             
-            TimeSpan visitDuration = (TimeSpan)visitInput;
+            TimeSpan span = (TimeSpan)timespan;
 
             // A Local or Unspecified kind is shifted to UTC after subtracting.
-            return datetime.Subtract(visitDuration).ToUniversalTime();
+            return datetime.Subtract(span).ToUniversalTime();
         }
     }
 }

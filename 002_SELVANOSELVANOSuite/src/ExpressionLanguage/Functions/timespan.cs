@@ -2,7 +2,6 @@ using SELVANO.SELVANOSuite.WebServicesExtensions;
 using System;
 using System.Collections.Generic;
 using NCalc;
-using SELVANO.SELVANOSuite.WebServicesExtensions;
 
 namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
 {

@@ -20,10 +20,10 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
         return null;
 
       var dateTime = (DateTime)dateTimeObj;
-      var dotNetMinDate = new DateTime(1900, 1, 1, 0, 0, 0, DateTimeKind.Utc).ToUniversalTime();
+      var day1900 = new DateTime(1900, 1, 1, 0, 0, 0, DateTimeKind.Utc);
       // The difference uses raw ticks, so the Kind of the input is not taken into account.
       // Example: 1900-01-02 12:00 gives 1.5.
-      var diffTicks = dateTime.Ticks - dotNetMinDate.Ticks;
+      var diffTicks = dateTime.Ticks - day1900.Ticks;
       var diff = new TimeSpan(diffTicks);
       return diff.TotalDays;
     }

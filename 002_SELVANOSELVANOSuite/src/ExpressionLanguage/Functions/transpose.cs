@@ -25,11 +25,11 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
             // A null dataset gives null.
             if (ds == null) return null;
 
-            string intro = (string)parameters[1];
+            string headerColumnName = (string)parameters[1];
 
             // Without a header column, each source column becomes a row whose first cell is the
             // column's old name.
-            if (String.IsNullOrEmpty(intro))
+            if (String.IsNullOrEmpty(headerColumnName))
             {
                 // No column names. Create column names for transposed matrix
 
@@ -59,12 +59,12 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
             // With a header column, its values become the new column names, so there is one column
             // per source row.
             string[] colnames2 = new string[ds.rowsCount()];
-            int hdrcol = ds.getColumnNumber(intro);
-            if (hdrcol == -1) throw new Exception("Column with name \"" + intro + " \"not found in the dataset");
+            int headerColumnIndex = ds.getColumnNumber(headerColumnName);
+            if (headerColumnIndex == -1) throw new Exception("Column with name \"" + headerColumnName + " \"not found in the dataset");
 
             for (int i = 0; i < colnames2.Length; i++)
             {
-                object header = ds.getCell(hdrcol, i);
+                object header = ds.getCell(headerColumnIndex, i);
                 // Every header cell must be a string; a null or non-string cell throws.
                 if (!(header is String)) throw new Exception("Dataset contains data that cannot be converted to string. Column defined for transposed matrix headers must be strings.");
                 colnames2[i] = (string)header;
@@ -75,7 +75,7 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
             {
                 // The header column itself is not copied as a data row, so the result has
                 // columnsCount − 1 rows.
-                if (i == hdrcol)     // Skip the column defined as headers
+                if (i == headerColumnIndex)     // Skip the column defined as headers
                     continue;
                 object[] trrow = new object[ds.rowsCount()];
                 for (int j = 0; j < ds.rowsCount(); j++)

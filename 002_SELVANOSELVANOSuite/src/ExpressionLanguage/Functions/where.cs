@@ -42,10 +42,9 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
                 {
                     // Context arguments are copied first, so a column with the same name replaces
                     // them in the row variables.
-                    var keys = contextArguments.Keys;
-                    foreach (String var in keys)
+                    foreach (String key in contextArguments.Keys)
                     {
-                        vars[var] = contextArguments[var];
+                        vars[key] = contextArguments[key];
                     }
                 }
 

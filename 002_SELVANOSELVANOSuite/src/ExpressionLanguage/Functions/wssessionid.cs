@@ -27,10 +27,10 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
             // Without a context or web service client, "" is returned instead of throwing.
             if (context != null && context.getWebServicesClient() != null)
             {
-                String s1 = context.getWebServicesClient().getWebServiceSessionId();
+                String sessionId = context.getWebServicesClient().getWebServiceSessionId();
                 // A null session id becomes "", so callers always receive a string.
-                if (s1 == null) s1 = "";
-                return s1;
+                if (sessionId == null) sessionId = "";
+                return sessionId;
             }
             else
                 return "";

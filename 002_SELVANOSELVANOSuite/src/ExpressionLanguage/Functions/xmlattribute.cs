@@ -33,14 +33,14 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
 
             // The optional third argument is the value returned when the attribute is missing; it
             // defaults to "".
-            string what = "";
+            string defaultValue = "";
             if (parameters.Length > 2 && parameters[2] != null)
-                what = (string)parameters[2];
+                defaultValue = (string)parameters[2];
 
             // The name is matched exactly, with no namespace, so a namespaced attribute is not
             // found by its local name alone.
             XAttribute xa = xe.Attribute(attr);
-            if (xa == null) return what;
+            if (xa == null) return defaultValue;
             return xa.Value;
         }
     }
