@@ -308,8 +308,7 @@ namespace SELVANO.SELVANOSuite.ImpactAnalysis {
                     if (!result.ContainsKey(left)) result.Add(left, new Dictionary<string, Dictionary<string, List<string>>>());
                     foreach (string right in allRights) {
                         if (!result[left].ContainsKey(right)) result[left].Add(right, new Dictionary<string, List<string>>());
-                        foreach (string newKey in currentAttributes.Keys) {
-                            var attributeKey = newKey;
+                        foreach (string attributeKey in currentAttributes.Keys) {
                             if (!result[left][right].ContainsKey(attributeKey)) result[left][right].Add(attributeKey, new List<string>());
                             result[left][right][attributeKey].AddRange(currentAttributes[attributeKey]);
                         }
@@ -342,20 +341,17 @@ namespace SELVANO.SELVANOSuite.ImpactAnalysis {
             // link and the right link pass through the same middle element.
             if (configuration.connections[path][physicalLevel].connectionToPrevious != null && configuration.connections[path][physicalLevel].connectionToPrevious.Length > 0 &&
                 configuration.connections[path][physicalLevel].connectionToNext != null && configuration.connections[path][physicalLevel].connectionToNext.Length > 0) {
-                foreach (var lr in leftRelationAttributes.Keys) {
-                    var middleLevel = lr;
+                foreach (var middleLevel in leftRelationAttributes.Keys) {
                     var split = middleLevel.IndexOf("|");
                     var leftLevel = middleLevel.Substring(0, split);
                     var leftMiddleLevel = middleLevel.Substring(split + 1);
-                    foreach (var rr in rightRelationAttributes.Keys) {
-                        var middleRight = rr;
+                    foreach (var middleRight in rightRelationAttributes.Keys) {
                         var middleRightSplit = middleRight.IndexOf("|");
                         var middleRightSplitLeft = middleRight.Substring(0, middleRightSplit);
                         if (leftMiddleLevel == middleRightSplitLeft) {
                             // result[leftLevel] exists because the same left id was added in the
                             // loop above. Only the right id of this right link gets the names.
-                            foreach (var rightLevel in result[leftLevel].Keys) {
-                                var rightMiddleLevel = rightLevel;
+                            foreach (var rightMiddleLevel in result[leftLevel].Keys) {
                                 if (rightMiddleLevel != middleRight.Substring(middleRightSplit + 1)) continue;
                                 if (!result[leftLevel][rightMiddleLevel].ContainsKey("level" + logicalLevel + "_leftRelation")) {
                                     result[leftLevel][rightMiddleLevel].Add("level" + logicalLevel + "_leftRelation", new List<string>());
@@ -372,14 +368,12 @@ namespace SELVANO.SELVANOSuite.ImpactAnalysis {
             } else {
                 // When this level links only one way, each relation name is attached to the
                 // matching left and right entry directly.
-                foreach (var left in leftRelationAttributes.Keys) {
-                    var middleLevel = left;
+                foreach (var middleLevel in leftRelationAttributes.Keys) {
                     var split = middleLevel.IndexOf("|");
                     var leftLevel = middleLevel.Substring(0, split);
                     var rightMiddleLevel = middleLevel.Substring(split + 1);
                     foreach (var rightLevel in result[leftLevel].Keys) {
-                        var rightMiddleLevel2 = rightLevel;
-                        if (rightMiddleLevel2 == rightMiddleLevel) {
+                        if (rightLevel == rightMiddleLevel) {
                             if (!result[leftLevel][rightMiddleLevel].ContainsKey("level" + logicalLevel + "_leftRelation")) {
                                 result[leftLevel][rightMiddleLevel].Add("level" + logicalLevel + "_leftRelation", new List<string>());
                             }
@@ -387,14 +381,12 @@ namespace SELVANO.SELVANOSuite.ImpactAnalysis {
                         }
                     }
                 }
-                foreach (var right in rightRelationAttributes.Keys) {
-                    var middleLevel = right;
+                foreach (var middleLevel in rightRelationAttributes.Keys) {
                     var split = middleLevel.IndexOf("|");
                     var leftLevel = middleLevel.Substring(0, split);
                     var rightMiddleLevel = middleLevel.Substring(split + 1);
                     foreach (var rightLevel in result[leftLevel].Keys) {
-                        var rightMiddleLevel2 = rightLevel;
-                        if (rightMiddleLevel2 == rightMiddleLevel) {
+                        if (rightLevel == rightMiddleLevel) {
                             if (!result[leftLevel][rightMiddleLevel].ContainsKey("level" + logicalLevel + "_rightRelation")) {
                                 result[leftLevel][rightMiddleLevel].Add("level" + logicalLevel + "_rightRelation", new List<string>());
                             }
@@ -420,19 +412,15 @@ namespace SELVANO.SELVANOSuite.ImpactAnalysis {
                             if (result.ContainsKey(middleLevel)) {
                                 foreach (string newMiddleKey in result[middleLevel].Keys) {
                                     if (!newLeftMostObject.ContainsKey(newMiddleKey)) newLeftMostObject.Add(newMiddleKey, new Dictionary<string, List<string>>());
-                                    foreach (string oldMiddleKey in pathData[path][leftMostKey][middleLevel].Keys) {
-                                        var attributeKey = oldMiddleKey;
+                                    foreach (string attributeKey in pathData[path][leftMostKey][middleLevel].Keys) {
                                         if (!newLeftMostObject[newMiddleKey].ContainsKey(attributeKey)) newLeftMostObject[newMiddleKey].Add(attributeKey, new List<string>());
-                                        foreach (string value in pathData[path][leftMostKey][middleLevel][attributeKey]) {
-                                            var middleValue = value;
+                                        foreach (string middleValue in pathData[path][leftMostKey][middleLevel][attributeKey]) {
                                             newLeftMostObject[newMiddleKey][attributeKey].Add(middleValue);
                                         }
                                     }
-                                    foreach (string newMiddleKeyAttribute in result[middleLevel][newMiddleKey].Keys) {
-                                        var attributeKey = newMiddleKeyAttribute;
+                                    foreach (string attributeKey in result[middleLevel][newMiddleKey].Keys) {
                                         if (!newLeftMostObject[newMiddleKey].ContainsKey(attributeKey)) newLeftMostObject[newMiddleKey].Add(attributeKey, new List<string>());
-                                        foreach (string value in result[middleLevel][newMiddleKey][attributeKey]) {
-                                            var middleValue = value;
+                                        foreach (string middleValue in result[middleLevel][newMiddleKey][attributeKey]) {
                                             newLeftMostObject[newMiddleKey][attributeKey].Add(middleValue);
                                         }
                                     }
@@ -500,18 +488,16 @@ namespace SELVANO.SELVANOSuite.ImpactAnalysis {
             // The header labels must line up one-to-one with the attributes in the row loop below,
             // or the header and the cells shift.
             foreach (string label in configuration.connections[0][0].attributeLabels) {
-                var headerLabel = label;
                 var headerCell = new ResultDataTableHeaderCell();
-                headerCell.label = headerLabel;
+                headerCell.label = label;
                 headerCell.columnSpan = 1;
                 headerCells.Add(headerCell);
                 column++;
             }
 
             foreach (string label in getConnectionAttributeLabels()) {
-                var headerLabel = label;
                 var headerCell = new ResultDataTableHeaderCell();
-                headerCell.label = headerLabel;
+                headerCell.label = label;
                 headerCell.columnSpan = 1;
                 headerCells.Add(headerCell);
                 column++;
@@ -520,9 +506,8 @@ namespace SELVANO.SELVANOSuite.ImpactAnalysis {
             // not repeated.
             if(configuration.connections[0].Length > 1) { 
                 foreach (string label in configuration.connections[0][configuration.connections[0].Length - 1].attributeLabels) {
-                    var headerLabel = label;
                     var headerCell = new ResultDataTableHeaderCell();
-                    headerCell.label = headerLabel;
+                    headerCell.label = label;
                     headerCell.columnSpan = 1;
                     headerCells.Add(headerCell);
                     column++;
@@ -536,14 +521,13 @@ namespace SELVANO.SELVANOSuite.ImpactAnalysis {
                 column = 0;
                 List<ResultDataTableCell> leftCells = new List<ResultDataTableCell>();
                 foreach (string attribute in configuration.connections[0][0].attributes) {
-                    var attributeValue = attribute;
                     // Values are stored under the attribute name without ( ) " =.
                     var attributeKey = removeNonValidNameCharacters(attribute);
                     var tableCell = new ResultDataTableCell();
                     leftCells.Add(tableCell);
                     string prefix = "";
                     string suffix = "";
-                    if(configuration.connections[0][0].portalLinkAttributes != null && configuration.connections[0][0].portalLinkAttributes.Contains(attributeValue)) {
+                    if(configuration.connections[0][0].portalLinkAttributes != null && configuration.connections[0][0].portalLinkAttributes.Contains(attribute)) {
                         // encodeScriptArgument makes the id fit inside the single-quoted script
                         // argument and the HTML attribute.
                         prefix = "<a onclick=\"javascript:openPortalUrl('" + encodeScriptArgument(leftKey) + "', 'Details', '');\" style=\"cursor:pointer;\">";
@@ -551,7 +535,7 @@ namespace SELVANO.SELVANOSuite.ImpactAnalysis {
                     }
                     // "iconurl" is shown as an image. Its raw and sort values stay as the unmapped
                     // URL.
-                    if (combinedLeftAttributes.ContainsKey(leftKey) && combinedLeftAttributes[leftKey].ContainsKey(attributeKey) && attributeValue == "iconurl") {
+                    if (combinedLeftAttributes.ContainsKey(leftKey) && combinedLeftAttributes[leftKey].ContainsKey(attributeKey) && attribute == "iconurl") {
                         tableCell.rawValue = combinedLeftAttributes[leftKey][attributeKey];
                         tableCell.formattedValue = prefix + "<img src=\"" + WebUtility.HtmlEncode(combinedLeftAttributes[leftKey][attributeKey]) + "\"></img>" + suffix;
                         tableCell.sortValue = combinedLeftAttributes[leftKey][attributeKey];
@@ -609,17 +593,16 @@ namespace SELVANO.SELVANOSuite.ImpactAnalysis {
                     // columns.
                     if(configuration.connections[0].Length == 1) endAttributes = new string[0];
                     foreach (string attribute in endAttributes) {
-                        var attributeValue = attribute;
                         var attributeKey = removeNonValidNameCharacters(attribute);
                         var tableCell = new ResultDataTableCell();
                         cells.Add(tableCell);
                         string prefix = "";
                         string suffix = "";
-                        if (configuration.connections[0][configuration.connections[0].Length - 1].portalLinkAttributes != null && configuration.connections[0][configuration.connections[0].Length - 1].portalLinkAttributes.Contains(attributeValue)) {
+                        if (configuration.connections[0][configuration.connections[0].Length - 1].portalLinkAttributes != null && configuration.connections[0][configuration.connections[0].Length - 1].portalLinkAttributes.Contains(attribute)) {
                             prefix = "<a onclick=\"javascript:openPortalUrl('" + encodeScriptArgument(rightKey) + "', 'Details', '');\" style=\"cursor:pointer;\">";
                             suffix = "</a>";
                         }
-                        if (combinedRightAttributes.ContainsKey(rightKey) && combinedRightAttributes[rightKey].ContainsKey(attributeKey) && attributeValue == "iconurl") {
+                        if (combinedRightAttributes.ContainsKey(rightKey) && combinedRightAttributes[rightKey].ContainsKey(attributeKey) && attribute == "iconurl") {
                             tableCell.rawValue = combinedRightAttributes[rightKey][attributeKey];
                             tableCell.formattedValue = prefix + "<img src=\"" + WebUtility.HtmlEncode(combinedRightAttributes[rightKey][attributeKey]) + "\"></img>" + suffix;
                             tableCell.sortValue = combinedRightAttributes[rightKey][attributeKey];
@@ -651,9 +634,8 @@ namespace SELVANO.SELVANOSuite.ImpactAnalysis {
             // With no relation to follow, there is nothing to read, so the result is an empty
             // list.
             if (relationAttributes == null || relationAttributes.Count() == 0) return new List<string>();
-            var currentObjectIdsStr = objectId;
             // objectId may itself be a comma list, and empty entries are ignored.
-            var currentObjectIds = new HashSet<string>(currentObjectIdsStr.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries));
+            var currentObjectIds = new HashSet<string>(objectId.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries));
             HashSet<string> relatedObjectIds = null;
             foreach (var relationAttribute in relationAttributes) {
                 relatedObjectIds = new HashSet<string>();
