@@ -34,7 +34,7 @@ namespace SELVANO.SELVANOSuite.WebServicesExtensions
         {
             if (String.IsNullOrEmpty(logLevel)) logLevel = "";
 
-            switch ((logLevel).ToLower())
+            switch (logLevel.ToLower())
             {
                 case "verbose":
                     return LogLevel.Verbose;
@@ -82,7 +82,7 @@ namespace SELVANO.SELVANOSuite.WebServicesExtensions
             var returnArray = new String[logLines.Count];
             for (var i = 0; i < logLines.Count; i++)
             {
-                returnArray[i] = (!String.IsNullOrEmpty(dateFormat) ? (timestamps[i].ToUniversalTime().ToString(dateFormat, CultureInfo.InvariantCulture) + " ") : "") + logLines[i];
+                returnArray[i] = (!String.IsNullOrEmpty(dateFormat) ? (timestamps[i].ToString(dateFormat, CultureInfo.InvariantCulture) + " ") : "") + logLines[i];
 
             }
             return returnArray;

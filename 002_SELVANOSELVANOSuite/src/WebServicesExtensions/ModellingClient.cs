@@ -247,10 +247,10 @@ namespace SELVANO.SELVANOSuite.WebServicesExtensions {
 		//gets the Modelling modelId by model name from server open models
 		public int getModelIdByName(string modelName) {
 			checkClientOpened();
-			object openModels;
+			object serverModels;
 			int retVal;
 			try {
-				retVal = client.GetServerModels(out openModels);
+				retVal = client.GetServerModels(out serverModels);
 			} catch(Exception e) {
 				throw new Exception("Error in Modeling client GetServerModels", e);
 			}
@@ -258,12 +258,12 @@ namespace SELVANO.SELVANOSuite.WebServicesExtensions {
 			checkReturnCode(retVal, "getting server models");
 			// Each row of the returned table is read as 14 columns, with the name in column 9 and
 			// the id in column 1; rows/Length/14 gives the row count.
-			object[,] _openModels = ((object[,])(openModels));
-			for(int i = 0; i < (_openModels.Length / 14); i++) {
-				string currentName = (string)_openModels[i, 9];
+			object[,] serverModelRows = (object[,])serverModels;
+			for(int i = 0; i < (serverModelRows.Length / 14); i++) {
+				string currentName = (string)serverModelRows[i, 9];
 				// The first exact, case-sensitive name match wins.
 				if(currentName == modelName) {
-					return (int)_openModels[i, 1];
+					return (int)serverModelRows[i, 1];
 				}
 			}
 

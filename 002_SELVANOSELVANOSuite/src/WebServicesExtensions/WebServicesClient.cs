@@ -26,27 +26,27 @@ namespace SELVANO.SELVANOSuite.WebServicesExtensions
         /// </summary>
         private string webServiceSessionId;
         private IContextManager context;
-        private WCFSecurityMode WSFSecurityMode;
-        private SELVANOAuthenticationMode SELVANOAuthenticationMode;
+        private WCFSecurityMode wcfSecurityMode;
+        private SELVANOAuthenticationMode selvanoAuthenticationMode;
 
         /// <summary>
         /// Initialize Web Services client
         /// </summary>
         /// <param name="context">Context manager instance</param>
-        /// <param name="WSFSecurityMode">WCF security mode. See the SELVANO User's Guide for how to use the suitable settings.</param>
-        /// <param name="SELVANOAuthenticationMode">SELVANO security mode. The session id is given only in special cases like SELVANO Web Forms.</param>
+        /// <param name="wcfSecurityMode">WCF security mode. See the SELVANO User's Guide for how to use the suitable settings.</param>
+        /// <param name="selvanoAuthenticationMode">SELVANO security mode. The session id is given only in special cases like SELVANO Web Forms.</param>
         /// <param name="webServiceSessionId">SELVANO Web Serivices session identifier.</param>
         /// <param name="webServiceAddress">SELVANO Web Serivices network address.</param>
         /// <param name="username">Account username used to connect to SELVANO Web Serivices.</param>
         /// <param name="password">Account password used to connect to SELVANO Web Serivices.</param>
         /// <param name="webServiceEndpointName">SELVANO Web Serivices endpoint name.</param>
-        public WebServicesClient(IContextManager context, WCFSecurityMode WSFSecurityMode, SELVANOAuthenticationMode SELVANOAuthenticationMode, string webServiceSessionId, string webServiceAddress, string username, string password, string webServiceEndpointName)
+        public WebServicesClient(IContextManager context, WCFSecurityMode wcfSecurityMode, SELVANOAuthenticationMode selvanoAuthenticationMode, string webServiceSessionId, string webServiceAddress, string username, string password, string webServiceEndpointName)
         {
             // The constructor makes no network call. Connection and sign-in are deferred until the
             // first service method or getWebServiceSessionId runs.
             this.context = context;
-            this.WSFSecurityMode = WSFSecurityMode;
-            this.SELVANOAuthenticationMode = SELVANOAuthenticationMode;
+            this.wcfSecurityMode = wcfSecurityMode;
+            this.selvanoAuthenticationMode = selvanoAuthenticationMode;
             this.webServiceSessionId = webServiceSessionId;
             this.webServiceAddress = webServiceAddress;
             this.username = username;
@@ -86,19 +86,19 @@ namespace SELVANO.SELVANOSuite.WebServicesExtensions
             webServiceClient = new ServiceClient(binding, new EndpointAddress(webServiceAddress));
             
             // A mode matching none of the four values keeps the binding's default security.
-            if (WSFSecurityMode == WCFSecurityMode.none)
+            if (wcfSecurityMode == WCFSecurityMode.none)
                 ((WSHttpBinding)webServiceClient.Endpoint.Binding).Security.Mode = SecurityMode.None;
-            else if (WSFSecurityMode == WCFSecurityMode.message)
+            else if (wcfSecurityMode == WCFSecurityMode.message)
                 ((WSHttpBinding)webServiceClient.Endpoint.Binding).Security.Mode = SecurityMode.Message;
-            else if (WSFSecurityMode == WCFSecurityMode.transport)
+            else if (wcfSecurityMode == WCFSecurityMode.transport)
                 ((WSHttpBinding)webServiceClient.Endpoint.Binding).Security.Mode = SecurityMode.Transport;
-            else if (WSFSecurityMode == WCFSecurityMode.transportwithmessagecredential)
+            else if (wcfSecurityMode == WCFSecurityMode.transportwithmessagecredential)
                 ((WSHttpBinding)webServiceClient.Endpoint.Binding).Security.Mode = SecurityMode.TransportWithMessageCredential;
 
             // Sign-in happens only in password mode when no session id was given. A session id
             // already supplied is used as it is, and modes other than these two neither sign in
             // nor check the id.
-            if (SELVANOAuthenticationMode == SELVANOAuthenticationMode.password && string.IsNullOrEmpty(webServiceSessionId))
+            if (selvanoAuthenticationMode == SELVANOAuthenticationMode.password && string.IsNullOrEmpty(webServiceSessionId))
             {
                 try
                 {
@@ -114,7 +114,7 @@ namespace SELVANO.SELVANOSuite.WebServicesExtensions
                         ex);
                 }
             }
-            else if (SELVANOAuthenticationMode == SELVANOAuthenticationMode.passedsession)
+            else if (selvanoAuthenticationMode == SELVANOAuthenticationMode.passedsession)
             {
                 // In passedsession mode the caller must supply the id, because this client never
                 // obtains one itself.
