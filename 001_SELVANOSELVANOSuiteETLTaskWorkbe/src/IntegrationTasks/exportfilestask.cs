@@ -73,7 +73,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.IntegrationTasks
                 {
                     // The cast assumes getRowAsDictionary returns a Dictionary<string, object>;
                     // any other IDictionary would fail here.
-                    sourceObjects.Add((Dictionary<string, object>)dataSet.getRowAsDictionary(i));
+                    sourceObjects.Add(dataSet.getRowAsDictionary(i));
                 }
             }
 

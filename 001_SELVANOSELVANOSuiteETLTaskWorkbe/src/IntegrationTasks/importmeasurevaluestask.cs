@@ -69,7 +69,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.IntegrationTasks
             for (int i = 0; i < sourceDataSet.rowsCount(); i++)
             {
                 // The value 5 has to match DATASET_COLUMNS.Length.
-                values[i] = new string[5];
+                values[i] = new string[DATASET_COLUMNS.Length];
                 for (int j=0;j<DATASET_COLUMNS.Length;j++)
                 {
                     object value = sourceDataSet.getCell(DATASET_COLUMNS[j], i);

@@ -77,21 +77,21 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.IntegrationTasks
                 args = evaluateRowProperties(args);
                 //InstanceId=1;NameAsPath=Processes\Department 1\Process 1
                 string options = getOptionalPropertyAsString("deleteelementparameters", "");
-                int type = int.MinValue;
-                int id = int.MinValue;
+                int modelId = int.MinValue;
+                int elementId = int.MinValue;
                 int instanceId = int.MinValue;
 
-                // The id is split on dots into three or four parts. The second part is the type,
-                // the third the id, and the optional fourth the instance id. For example, x.5.42.3
-                // gives type 5, id 42 and InstanceId=3. The first part is ignored, and a part that
+                // The id is split on dots into three or four parts. The second part is the model id,
+                // the third the element id, and the optional fourth the instance id. For example,
+                // x.5.42.3 gives model id 5, element id 42 and InstanceId=3. The first part is ignored, and a part that
                 // is not an integer throws a FormatException.
                 string[] source = rObj.Id.Split('.');
                 if (source.Length < 3 || source.Length > 4)
                 {
                     throw new Exception("Following element id is not valid to delete: " + rObj.Id);
                 }
-                type = Int32.Parse(source[1]);
-                id = Int32.Parse(source[2]);
+                modelId = Int32.Parse(source[1]);
+                elementId = Int32.Parse(source[2]);
                 if (source.Length == 4)
                 {
                     instanceId = Int32.Parse(source[3]);
@@ -112,7 +112,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.IntegrationTasks
                 {
                     // The first failed delete stops the task, and earlier deletions are not
                     // undone.
-                    context.getModellingClient().deleteElement(type, id, options);
+                    context.getModellingClient().deleteElement(modelId, elementId, options);
                 }
                 catch (Exception e)
                 {

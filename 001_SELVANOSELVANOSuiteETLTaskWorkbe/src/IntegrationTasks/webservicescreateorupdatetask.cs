@@ -33,7 +33,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.IntegrationTasks
 
 		private Dictionary<string, string> attributeExpressions=new Dictionary<string, string>();
 
-		private Dictionary<string, string> attributeoptionsExpressions=new Dictionary<string, string>();
+		private Dictionary<string, string> attributeOptionsExpressions=new Dictionary<string, string>();
 
 		private Dictionary<string, bool> setAttributeSeparatelyExpressions=new Dictionary<string, bool>();
 
@@ -66,11 +66,11 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.IntegrationTasks
 				// Get optional options property
 				if (attributeTag.Attribute("options")==null)
 				{
-					attributeoptionsExpressions.Add(attributeTag.Attribute("name").Value, null);
+					attributeOptionsExpressions.Add(attributeTag.Attribute("name").Value, null);
 				}
 				else
 				{
-					attributeoptionsExpressions.Add(attributeTag.Attribute("name").Value, attributeTag.Attribute("options").Value);
+					attributeOptionsExpressions.Add(attributeTag.Attribute("name").Value, attributeTag.Attribute("options").Value);
 				}
 
 				// Get setseparately property if exists
@@ -249,9 +249,9 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.IntegrationTasks
 					foreach (string attributeName in setSeparatelyAttributes.Keys)
 					{
 						string attributeOptions=setAttributeOptions;
-						if (attributeoptionsExpressions[attributeName]!=null)
+						if (attributeOptionsExpressions[attributeName]!=null)
 						{
-							attributeOptions=attributeoptionsExpressions[attributeName];
+							attributeOptions=attributeOptionsExpressions[attributeName];
 						}
 						try
 						{

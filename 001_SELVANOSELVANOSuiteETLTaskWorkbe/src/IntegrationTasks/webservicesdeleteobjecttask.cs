@@ -22,13 +22,13 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.IntegrationTasks
 		public override void processTask()
 		{
 
-			ResultSet sourceObjects1=null;
+			ResultSet sourceObjects=null;
 			string sourceQuery=getOptionalPropertyAsString("sourcequery", "");
 			if (!string.IsNullOrEmpty(sourceQuery))
 			{
 				try
 				{
-					sourceObjects1=context.getWebServicesClient().queryObjects(getOptionalPropertyAsString("sourcequery", ""), getOptionalPropertyAsString("sourcecriteria", ""), "", "name", getOptionalPropertyAsString("sourceoptions", ""));
+					sourceObjects=context.getWebServicesClient().queryObjects(getOptionalPropertyAsString("sourcequery", ""), getOptionalPropertyAsString("sourcecriteria", ""), "", "name", getOptionalPropertyAsString("sourceoptions", ""));
 				}
 				catch (Exception e)
 				{
@@ -46,27 +46,27 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.IntegrationTasks
 					throw new System.Exception("Either \"sourcequery\" or \"sourceobjects\" must be defined");
 				} // if
 
-				sourceObjects1=new ResultSet();
-				List<ResultObject> sourceObjects2=new List<ResultObject>();
+				sourceObjects=new ResultSet();
+				List<ResultObject> sourceObjectList=new List<ResultObject>();
 				foreach (string objectId in objects)
 				{
 					ResultObject source=new ResultObject();
 					source.Id=objectId;
-					sourceObjects2.Add(source);
+					sourceObjectList.Add(source);
 				}
-				sourceObjects1.ChildElements=sourceObjects2.ToArray();
+				sourceObjects.ChildElements=sourceObjectList.ToArray();
 			} // else if
 
 			// A query that returns no rows yields null ChildElements, and the task then ends
 			// without logging anything.
-			if (sourceObjects1.ChildElements==null)
+			if (sourceObjects.ChildElements==null)
 			{
 				return;
 			}
 
-			context.getLogger().writeLog("Found "+sourceObjects1.ChildElements.Length+" source objects to delete", LogLevel.Verbose);
+			context.getLogger().writeLog("Found "+sourceObjects.ChildElements.Length+" source objects to delete", LogLevel.Verbose);
 
-			foreach (ResultObject sourceObject in sourceObjects1.ChildElements)
+			foreach (ResultObject sourceObject in sourceObjects.ChildElements)
 			{
 				Dictionary<string, object> variables=new Dictionary<string, object>();
 				// These row variables are evaluated but never passed to the delete call.
