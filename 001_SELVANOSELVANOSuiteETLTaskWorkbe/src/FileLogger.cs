@@ -110,7 +110,6 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench
                 logWriter.Dispose();
                 logWriter = null;
             }
-            return;
         }
     }
 }

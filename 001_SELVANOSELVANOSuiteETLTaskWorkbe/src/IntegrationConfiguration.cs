@@ -44,13 +44,13 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench
         {
             // Schema problems are gathered by the handler instead of thrown, so every error is
             // reported together after loading.
-            ValidationEventHandler validationEventHander = new ValidationEventHandler(ValidationEventHandler);
+            ValidationEventHandler validationEventHandler = new ValidationEventHandler(ValidationEventHandler);
 
             XmlReader schemaReader = XmlReader.Create(new StringReader(Properties.Resources.IntegrationConfigurationSchema));
             XmlReaderSettings settings = new XmlReaderSettings();
             settings.Schemas.Add(CONFIGURATION_XML_NAMESPACE.NamespaceName, schemaReader);
             settings.ValidationType = ValidationType.Schema;
-            settings.ValidationEventHandler += validationEventHander;
+            settings.ValidationEventHandler += validationEventHandler;
             settings.CloseInput = true;
             // Inline and schemaLocation schemas are honoured as well as the embedded one, and
             // warnings are recorded as errors too, so a warning alone still makes the file
@@ -66,11 +66,11 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench
             if (xmlValidationErrors.Count > 0)
                 throw new Exception("Configuration file is not valid:\r\n- " + string.Join("\r\n- ",xmlValidationErrors.ToArray()));
 
-            foreach (XAttribute set in configuration.Root.Attributes())
+            foreach (XAttribute setting in configuration.Root.Attributes())
             {
                 // Every attribute on the root element becomes a setting keyed by its local name,
                 // so names that differ only by namespace would collide and throw on Add.
-                this.settings.Add(set.Name.LocalName, set.Value);
+                this.settings.Add(setting.Name.LocalName, setting.Value);
             }
             // Each child element of the root is treated as a task, in document order, and that
             // includes the commonparameters element.
@@ -185,7 +185,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench
                     commonParameters.Add(element.Attribute("name").Value, element.Attribute("value").Value);
                 else if (element.Attribute("expression") != null)
                     commonParameters.Add(element.Attribute("name").Value,
-                        context.getExpressionEngine().evaluateExpressionAsObject(element.Attribute("expression").Value, (IDictionary<string, object>)commonParameters));
+                        context.getExpressionEngine().evaluateExpressionAsObject(element.Attribute("expression").Value, commonParameters));
                 else
                     throw new Exception("Either \"value\" or \"expression\" attribute must be defined in common parameters. Parameter name \"" + element.Attribute("name").Value + "\"");
             }

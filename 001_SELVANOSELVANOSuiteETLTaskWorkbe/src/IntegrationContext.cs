@@ -23,8 +23,8 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench
 		{
 			// This changes the caller's dictionary before it is passed to the base constructor,
 			// overwriting any values already set for these keys.
-			applicationSettings["applicationversion"]=APPLICATION_VERSION;
-			applicationSettings["applicationexpressionfunctionsnamespace"]=SOLUTION_SPECIFIC_CUSTOM_FUNCTIONS_NAMESPACE;
+			applicationSettings[APPLICATION_VERSION_SETTING_NAME]=APPLICATION_VERSION;
+			applicationSettings[APPLICATION_EXPRESSION_FUNCTIONS_NAMESPACE_SETTING_NAME]=SOLUTION_SPECIFIC_CUSTOM_FUNCTIONS_NAMESPACE;
 			return applicationSettings;
 		}
 

@@ -31,14 +31,14 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench
                 // The arguments are rebuilt for every header property, so an expression sees the
                 // common parameters plus the header properties declared above it. A header
                 // property with the same name as a common parameter replaces it.
-                Dictionary<string, object> argss = new Dictionary<string, object>();
+                Dictionary<string, object> args = new Dictionary<string, object>();
                 foreach (string name in this.commonParameters.Keys)
                 {
-                    argss.Add(name, this.commonParameters[name]);
+                    args.Add(name, this.commonParameters[name]);
                 }
                 foreach (string name in headerProperties.Keys)
                 {
-                    argss[name] = headerProperties[name];
+                    args[name] = headerProperties[name];
                 }
                 object value = null;
                 // A duplicate is caught only when the second occurrence is read, so the first one
@@ -46,12 +46,12 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench
                 if (headerProperties.ContainsKey(headerProperty.Attribute("name").Value))
                     throw new Exception("Header property \"" + headerProperty.Attribute("name").Value + "\" appears two times.");
                 if (headerProperty.Attribute("value") != null)
-                    value = (string)(headerProperty.Attribute("value").Value);
+                    value = headerProperty.Attribute("value").Value;
                 else if (headerProperty.Attribute("expression") != null)
                     try
                     {
                         value = this.context.getExpressionEngine()
-                        .evaluateExpressionAsObject(headerProperty.Attribute("expression").Value, (IDictionary<string, object>)argss);
+                        .evaluateExpressionAsObject(headerProperty.Attribute("expression").Value, args);
                     } 
                     catch (Exception e)
                     {
@@ -65,26 +65,26 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench
             }
             this.context.getLogger().writeLog("Headerproperties(" + string.Join(", ", properties) + ")", LogLevel.Verbose);
 
-            foreach (XElement template in configuration.XPathSelectElements("integration:rowproperty", IntegrationConfiguration.namespaceManager))
+            foreach (XElement rowProperty in configuration.XPathSelectElements("integration:rowproperty", IntegrationConfiguration.namespaceManager))
             {
                 // The name attribute is required here, because a row property without one throws a
                 // NullReferenceException.
-                if (rowPropertyFormulas.ContainsKey(template.Attribute("name").Value))
-                    throw new Exception("Row property \"" + template.Attribute("name").Value + "\" appears two times.");
+                if (rowPropertyFormulas.ContainsKey(rowProperty.Attribute("name").Value))
+                    throw new Exception("Row property \"" + rowProperty.Attribute("name").Value + "\" appears two times.");
 
                 // A literal value is stored as a quoted expression so it evaluates to itself. For
                 // example, the value a'b\c becomes 'a\'b\\c'. The backslash is escaped first so
                 // that the backslash added for the quote is not doubled.
-                if (template.Attribute("value") != null)
-                    rowPropertyFormulas.Add(template.Attribute("name").Value,
+                if (rowProperty.Attribute("value") != null)
+                    rowPropertyFormulas.Add(rowProperty.Attribute("name").Value,
                         //Replace occurrences with ' with \' and with \ with \\
-                        "'" + template.Attribute("value").Value.Replace("\\", "\\\\").Replace("'", "\\'") + "'");
-                else if (template.Attribute("expression") != null)
-                    rowPropertyFormulas.Add(template.Attribute("name").Value,
+                        "'" + rowProperty.Attribute("value").Value.Replace("\\", "\\\\").Replace("'", "\\'") + "'");
+                else if (rowProperty.Attribute("expression") != null)
+                    rowPropertyFormulas.Add(rowProperty.Attribute("name").Value,
                         //No escaping
-                        template.Attribute("expression").Value);
+                        rowProperty.Attribute("expression").Value);
                 else
-                    throw new Exception("Either \"value\" or \"expression\" attribute must be defined for row property \"" + template.Attribute("name").Value + "\"");
+                    throw new Exception("Either \"value\" or \"expression\" attribute must be defined for row property \"" + rowProperty.Attribute("name").Value + "\"");
             }
         }
 

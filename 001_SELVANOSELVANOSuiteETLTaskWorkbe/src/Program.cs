@@ -53,7 +53,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench
 
             // Add throws if the configuration already defines either key, so these names are
             // reserved and cannot be set in the file.
-            integrationTasks.getSettings().Add("applicationversion", IntegrationContext.APPLICATION_VERSION);
+            integrationTasks.getSettings().Add(SELVANOWebServicesExtensionsContext.APPLICATION_VERSION_SETTING_NAME, IntegrationContext.APPLICATION_VERSION);
             integrationTasks.getSettings().Add("solutionspecificcustomfunctionsnamespace", IntegrationContext.SOLUTION_SPECIFIC_CUSTOM_FUNCTIONS_NAMESPACE);           
             
             IContextManager integrationContextManager = null;
@@ -106,7 +106,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench
                         // Each task type needs a public constructor taking (XElement,
                         // IContextManager, common parameters) in that order, and must derive from
                         // IntegrationTaskBase, or the creation or the cast fails.
-                        taskInstance = (IntegrationTaskBase)(Activator.CreateInstance(taskType, parameters));
+                        taskInstance = (IntegrationTaskBase)Activator.CreateInstance(taskType, parameters);
                         taskInstance.processTask();                        
                     }
                     catch (Exception ex)
