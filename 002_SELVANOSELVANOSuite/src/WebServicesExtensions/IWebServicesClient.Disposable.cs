@@ -1,7 +1,3 @@
-using SELVANO.SELVANOSuite.SELVANOWebServices;
-using System.Collections.Generic;
-using System.IO;
-
 namespace SELVANO.SELVANOSuite.WebServicesExtensions {
     /// <summary>
     /// Wrapper around the suite web service. It can report its session id, and the passedsession

@@ -87,13 +87,13 @@ namespace SELVANO.SELVANOSuite.WebServicesExtensions
             
             // A mode matching none of the four values keeps the binding's default security.
             if (wcfSecurityMode == WCFSecurityMode.none)
-                ((WSHttpBinding)webServiceClient.Endpoint.Binding).Security.Mode = SecurityMode.None;
+                binding.Security.Mode = SecurityMode.None;
             else if (wcfSecurityMode == WCFSecurityMode.message)
-                ((WSHttpBinding)webServiceClient.Endpoint.Binding).Security.Mode = SecurityMode.Message;
+                binding.Security.Mode = SecurityMode.Message;
             else if (wcfSecurityMode == WCFSecurityMode.transport)
-                ((WSHttpBinding)webServiceClient.Endpoint.Binding).Security.Mode = SecurityMode.Transport;
+                binding.Security.Mode = SecurityMode.Transport;
             else if (wcfSecurityMode == WCFSecurityMode.transportwithmessagecredential)
-                ((WSHttpBinding)webServiceClient.Endpoint.Binding).Security.Mode = SecurityMode.TransportWithMessageCredential;
+                binding.Security.Mode = SecurityMode.TransportWithMessageCredential;
 
             // Sign-in happens only in password mode when no session id was given. A session id
             // already supplied is used as it is, and modes other than these two neither sign in

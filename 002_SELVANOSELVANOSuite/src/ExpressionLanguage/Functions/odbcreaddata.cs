@@ -96,10 +96,6 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
             // Close reader
             reader.Close();
 
-            // Close connection
-            cmd.Dispose();
-            conn.Close();
-
             return dataset;
         }
     }
